@@ -1,0 +1,39 @@
+using System.Threading.Tasks;
+using MIVOVEX.Common;
+using MIVOVEX.Common.API;
+using MIVOVEX.Entity.ResponseParam;
+
+namespace MIVOVEX.BLL
+{
+    public class OpenBiz
+    {
+        #region 发送验证码
+
+        /// <summary>
+        /// 发送验证码
+        /// </summary>
+        /// <param name="telno"></param>
+        /// <returns></returns>
+        public ApiResult<string> SendValidCode(string telno)
+        {
+            var ret = SendApi.HttpRequestFunc<string>("Open", "SendValidCode", MethodEnum.POST, telno, false);
+            return ret;
+        }
+
+        #endregion
+
+        #region 写操作日志
+        /// <summary>
+        /// 写操作日志
+        /// </summary>
+        public static void WriteOLog(string moduleName)
+        {
+            Task.Factory.StartNew(() =>
+              {
+                  var ret = SendApi.HttpRequestFunc<bool>("Open", "WriteOLog", MethodEnum.POST, moduleName, false);
+                  return ret;
+              });
+        }
+        #endregion
+    }
+}

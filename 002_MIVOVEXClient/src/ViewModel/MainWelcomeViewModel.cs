@@ -1,0 +1,64 @@
+using System;
+using MvvmLight;
+using MvvmLight.Command;
+using MIVOVEX.Client.View;
+using MIVOVEX.Common;
+using MIVOVEX.Entity.Enum;
+using MIVOVEX.Client.Helper;
+using MIVOVEX.BLL;
+using MIVOVEX.Common.API;
+using MIVOVEX.Entity.ResponseParam;
+using MIVOVEX.Entity.RequestParam;
+
+namespace MIVOVEX.Client.ViewModel
+{
+    /// <summary>
+    /// Welcome page. The start button routes the main window by the user's role.
+    /// </summary>
+    public class MainWelcomeViewModel : MvvmLight.ViewModelBase
+    {
+        private String mivoVexVersion;
+        public String MIVOVEXVersion
+        {
+            get { return mivoVexVersion; }
+            set { mivoVexVersion = value; RaisePropertyChanged("MIVOVEXVersion"); }
+        }
+
+        public RelayCommand StartUseCommand { get; private set; }
+
+        public MainWelcomeViewModel()
+        {
+            MIVOVEXVersion = AppDataCache.Version;
+            RegisterCommand();
+        }
+        private void RegisterCommand()
+        {
+            StartUseCommand = new RelayCommand(() =>
+            {
+                switch (AppDataCache.UserInfo.userrole)
+                {
+                    case UserRole.IsHost://主机.
+                        // The message goes out before the modal init window opens, so the main
+                        // window has already switched to the printer page behind the dialog.
+                        MessageEntity mhpent = new MessageEntity() { messageType = MessageType.ShowPrinterPage };//通知主机初始化打印机之后主界面显示首页
+                        MessageManager.SendMessage(mhpent, ConstField.Main);
+                        var win = new MainInitWin();
+                        win.ShowDialog();
+                        break;
+                    case UserRole.IsBranch://分机.
+                        MessageEntity mbpent = new MessageEntity() { messageType = MessageType.ShowExcPrinterPage };//通知分机初始化打印机之后主界面显示首页
+                        MessageManager.SendMessage(mbpent, ConstField.Main);
+                        break;
+                    case UserRole.Invalid://无效.
+                        MessageEntity minv = new MessageEntity() { messageType = MessageType.ShowInvalidPage };//通知无效用户
+                        MessageManager.SendMessage(minv, ConstField.Main);
+                        break;
+                    // Any other role leaves the main window unchanged.
+                    default:
+                        break;
+                }
+            });
+        }
+
+    }
+}

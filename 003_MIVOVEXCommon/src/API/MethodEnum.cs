@@ -1,0 +1,10 @@
+namespace MIVOVEX.Common.API
+{
+    public enum MethodEnum
+    {
+        Post,
+        Put,
+        Get,
+        Delete
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIVOVEX.Common.Interface
+{
+    public interface IArgeement
+    {
+        bool isAgree { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using MIVOVEX.Entity.Enum;
+using System;
+
+namespace MIVOVEX.Entity.RequestParam
+{
+    [Serializable]
+    public class ExtendPriListParam
+    {
+        public string upid { get; set; }
+
+        /// <summary>
+        /// -1 matches PrintState.All, meaning no status filter.
+        /// </summary>
+        public int printstatus { get; set; } = -1;
+
+        /// <summary>
+        /// 单据来源
+        /// </summary>
+        public int tasksource { get; set; } = -1;
+    }
+}

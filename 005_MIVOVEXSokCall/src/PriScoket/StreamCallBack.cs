@@ -1,0 +1,86 @@
+using System;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace MIVOVEX.SokCall.PriScoket
+{
+    /// <summary>
+    /// Polling read loop on the socket stream, handing each received chunk to the callback.
+    /// </summary>
+    public class StreamCallBack
+    {
+        private NetworkStream _stream = null;
+
+        private Action<StreamTask> act;
+
+        public StreamCallBack(NetworkStream stream, Action<StreamTask> actt)
+        {
+            _stream = stream;
+            act = actt;
+        }
+        public void StartCallBackAsyncEvet()
+        {
+            // One buffer is reused by every read, so a slow consumer can see its data overwritten
+            // by the next read.
+            StreamTask ptask = new StreamTask();
+
+            Task.Factory.StartNew(() =>
+            {
+                while (true)
+                {
+
+                    // A fresh cancellation source every 2.5 s; it is only passed along with the
+                    // data and never cancels the read.
+                    ptask.cts = new System.Threading.CancellationTokenSource(2500);//2.5秒后取消
+
+                    try//超时处理
+                    {
+                        _stream.ReadTimeout = 2000;
+                        if (_stream.CanRead)//判断服务端是否发送数据 如果数据可读的时候 是选择同步读取数据还是异步读取数据
+                        {
+                            // A new read is started every 2.5 s whether or not the last one has
+                            // finished.
+                            _stream.BeginRead(ptask.buffer, 0, ptask.buffer.Length,
+                                            new AsyncCallback(CallBackAsyncEvet), (ptask.buffer, ptask.cts));
+                        }
+                        else
+                            act(null);
+                        Task.Delay(2500).Wait();
+                    }
+                    catch (Exception)
+                    {
+                        // Errors restart the loop at once, without the delay.
+                        continue;
+                    }
+                }
+            });
+        }
+
+
+
+        private void CallBackAsyncEvet(IAsyncResult ar)
+        {
+            // State is the (buffer, source) tuple passed to BeginRead.
+            var res = ((byte[] bufferRecv, System.Threading.CancellationTokenSource CancellationToken))ar.AsyncState;
+
+            var bytesread = _stream.EndRead(ar);
+
+            if (bytesread > 0)
+            {
+                // Decodes only the bytes actually read; a UTF-8 character split between two reads
+                // decodes wrongly.
+                var str_data = Encoding.UTF8.GetString(res.bufferRecv, 0, int.Parse(bytesread.ToString()));//数据接收的时候是byte 转换成其他的格式进行传输的   所以读取数据也应该是相应的格式
+                //判断传递的真实数据
+                act(new StreamTask()
+                {
+                    datastr = str_data,
+                    buffer = res.bufferRecv,
+                    CancellationToken = res.CancellationToken.Token
+                });
+            }
+        }
+
+
+    }
+}
