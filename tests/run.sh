@@ -19,6 +19,7 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/1883) 2>/dev/null; then
 fi
 RUNNER=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
+rm -f "$OUT/results.xml"
 ( cd "$OUT" && mono "$RUNNER" MIVOVEX.Tests.dll -nocolor -parallel none -xml results.xml ${XUNIT_ARGS:-} )
 RC=$?
 python3 - "$OUT/results.xml" <<'PY'

@@ -16,10 +16,10 @@ namespace MIVOVEX.BLL
         /// 微信登录
         /// </summary>
         /// <param name="wxcode">微信授权码</param>
-        /// <param name="bindtype">绑定类型：0--首次绑定/刷新绑定;1--只登陆不绑定</param>
+        /// <param name="bindtype">绑定类型：Bind--首次绑定/刷新绑定（默认）;Default--只登陆不绑定</param>
         /// <returns></returns>
         public ApiResult<LoginRespParam> WeChatLogin(string wxcode,
-            BindType bindtype = BindType.BindOrRefresh)
+            BindType bindtype = BindType.Bind)
         {
             RegisterOrLoginParam param = new RegisterOrLoginParam();
             param.wxcode = wxcode;
@@ -36,10 +36,10 @@ namespace MIVOVEX.BLL
         /// 微信自动登录
         /// </summary>
         /// <param name="openid">微信openid</param>
-        /// <param name="bindtype">绑定类型：0--刷新绑定;1--只登陆不绑定</param>
+        /// <param name="bindtype">绑定类型：Bind--刷新绑定（默认）;Default--只登陆不绑定</param>
         /// <returns></returns>
         public ApiResult<LoginRespParam> WechatAutoLogin(string openid,
-            BindType bindtype = BindType.BindOrRefresh)
+            BindType bindtype = BindType.Bind)
         {
             LoginParam para = new LoginParam();
             para.WxBindType = bindtype;
@@ -73,7 +73,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> HostRecoveryInit()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "HostRecoveryInit", MethodEnum.PUT, null);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "HostRecoveryInit", MethodEnum.Put, null);
             return ret;
         }
         #endregion
@@ -85,7 +85,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> ExtendRecoveryInit()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "ExtendRecoveryInit", MethodEnum.PUT, null);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "ExtendRecoveryInit", MethodEnum.Put, null);
             return ret;
         }
         #endregion
@@ -98,7 +98,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public static ApiResult<CheckUnRespParam> CheckUsernameAndSendVCode(string accountNumber)
         {
-            var temp = SendApi.HttpRequestFunc<CheckUnRespParam>("Account", "CheckUsernameAndSendVCode", MethodEnum.PUT, accountNumber);
+            var temp = SendApi.HttpRequestFunc<CheckUnRespParam>("Account", "CheckUsernameAndSendVCode", MethodEnum.Put, accountNumber);
             return temp;
         }
         #endregion
@@ -117,7 +117,7 @@ namespace MIVOVEX.BLL
                 accountid = accountid,
                 newpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(newpwd))
             };
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "ResetAccountPwd", MethodEnum.PUT, param);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "ResetAccountPwd", MethodEnum.Put, param);
             return ret;
         }
         #endregion

@@ -17,7 +17,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> GetUserInfo()
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "GetUserInfo", MethodEnum.GET, null);
+            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "GetUserInfo", MethodEnum.Get, null);
             return ret;
         }
         #endregion
@@ -29,7 +29,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> SetUserRole(bool isHost)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "SetUserRole", MethodEnum.PUT, isHost);
+            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "SetUserRole", MethodEnum.Put, isHost);
             return ret;
         }
         #endregion
@@ -47,7 +47,7 @@ namespace MIVOVEX.BLL
             ChangePwdParam para = new ChangePwdParam();
             para.oldpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(oldpwd));
             para.newpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(newpwd));
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAccountPwd", MethodEnum.PUT, para);
+            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAccountPwd", MethodEnum.Put, para);
             return ret;
         }
 
@@ -62,7 +62,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> WechatChangeTies(string wxcode)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "WechatChangeTies", MethodEnum.PUT, wxcode);
+            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "WechatChangeTies", MethodEnum.Put, wxcode);
             return ret;
         }
 
@@ -77,7 +77,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> ChangeAutoAudit(bool isAuto)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAutoAudit", MethodEnum.PUT, isAuto);
+            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAutoAudit", MethodEnum.Put, isAuto);
             return ret;
         }
 
@@ -96,7 +96,7 @@ namespace MIVOVEX.BLL
             {
                 telno=telno
             };
-            var ret = SendApi.HttpRequestFunc<SaasCustRespParam>("Account", "GetSaasCustInfo", MethodEnum.GET, param);
+            var ret = SendApi.HttpRequestFunc<SaasCustRespParam>("Account", "GetSaasCustInfo", MethodEnum.Get, param);
             return ret;
         }
 
@@ -110,7 +110,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> RelatedAccountInfo(string saasuserid)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "RelatedAccountInfo", MethodEnum.PUT, saasuserid);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "RelatedAccountInfo", MethodEnum.Put, saasuserid);
             return ret;
         }
 
@@ -124,7 +124,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> EditNickNameInfo(string nickname)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "EditNickName", MethodEnum.PUT, nickname);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "EditNickName", MethodEnum.Put, nickname);
             return ret;
         }
         #endregion
@@ -138,7 +138,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> BindingTelPhone(string telphone)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "YuBindTel", MethodEnum.PUT, telphone);
+            var ret = SendApi.HttpRequestFunc<bool>("Account", "YuBindTel", MethodEnum.Put, telphone);
             return ret;
         }
         #endregion

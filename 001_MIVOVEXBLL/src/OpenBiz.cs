@@ -16,7 +16,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<string> SendValidCode(string telno)
         {
-            var ret = SendApi.HttpRequestFunc<string>("Open", "SendValidCode", MethodEnum.POST, telno, false);
+            var ret = SendApi.HttpRequestFunc<string>("Open", "SendValidCode", MethodEnum.Post, telno, false);
             return ret;
         }
 
@@ -30,7 +30,7 @@ namespace MIVOVEX.BLL
         {
             Task.Factory.StartNew(() =>
               {
-                  var ret = SendApi.HttpRequestFunc<bool>("Open", "WriteOLog", MethodEnum.POST, moduleName, false);
+                  var ret = SendApi.HttpRequestFunc<bool>("Open", "WriteOLog", MethodEnum.Post, moduleName, false);
                   return ret;
               });
         }

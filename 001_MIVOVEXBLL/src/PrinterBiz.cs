@@ -20,7 +20,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> InitHostPrinter(HostPrinterParam param)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "InitHostPrinter", MethodEnum.POST, param);
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "InitHostPrinter", MethodEnum.Post, param);
             return ret;
         }
         #endregion
@@ -32,7 +32,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> GuideComplete()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "GuideComplete", MethodEnum.POST, null);
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "GuideComplete", MethodEnum.Post, null);
             return ret;
         }
         #endregion
@@ -50,7 +50,7 @@ namespace MIVOVEX.BLL
             HostQueryParam param = new HostQueryParam();
             param.cpucode = cpucode;
             param.mac = mac;
-            var ret = SendApi.HttpRequestFunc<List<HostPriRespParam>>("TorPrinter", "QueryHostPrinterList", MethodEnum.GET, param);
+            var ret = SendApi.HttpRequestFunc<List<HostPriRespParam>>("TorPrinter", "QueryHostPrinterList", MethodEnum.Get, param);
             return ret;
         }
 
@@ -65,7 +65,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> QueryHostPrinterInfo(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "QueryHostPrinterInfo", MethodEnum.GET, new { upid = upid });
+            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "QueryHostPrinterInfo", MethodEnum.Get, new { upid = upid });
             return ret;
         }
 
@@ -84,7 +84,7 @@ namespace MIVOVEX.BLL
             SetRemarkParam para = new SetRemarkParam();
             para.id = upid;
             para.remark = remark;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetHostPrinterRemark", MethodEnum.PUT, para);
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetHostPrinterRemark", MethodEnum.Put, para);
             return ret;
         }
 
@@ -99,7 +99,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> HostQuickShared(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostQuickShared", MethodEnum.PUT, upid);
+            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostQuickShared", MethodEnum.Put, upid);
             return ret;
         }
 
@@ -113,7 +113,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> HostCancelShared(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostCancelShared", MethodEnum.PUT, upid);
+            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostCancelShared", MethodEnum.Put, upid);
             return ret;
         }
         #endregion
@@ -127,7 +127,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<List<PriExtendRespParam>> QueryPriExtendList(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<List<PriExtendRespParam>>("TorPrinter", "QueryPriExtendList", MethodEnum.GET, new { upid = upid });
+            var ret = SendApi.HttpRequestFunc<List<PriExtendRespParam>>("TorPrinter", "QueryPriExtendList", MethodEnum.Get, new { upid = upid });
             return ret;
         }
         #endregion
@@ -144,7 +144,7 @@ namespace MIVOVEX.BLL
             PriJionAuditParam para = new PriJionAuditParam();
             para.spid = spid;
             para.isPass = isPass;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "AuditJionRequest", MethodEnum.PUT, para);
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "AuditJionRequest", MethodEnum.Put, para);
             return ret;
         }
 
@@ -158,7 +158,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> DeleteJionRequest(string spid)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "DeleteJionRequest", MethodEnum.DELETE, new { spid = spid });
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "DeleteJionRequest", MethodEnum.Delete, new { spid = spid });
             return ret;
         }
         #endregion
@@ -170,7 +170,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<List<ExtendPriRespParam>> QueryExtendPriterList()
         {
-            var ret = SendApi.HttpRequestFunc<List<ExtendPriRespParam>>("TorPrinter", "QueryExtendPriterList", MethodEnum.GET, null);
+            var ret = SendApi.HttpRequestFunc<List<ExtendPriRespParam>>("TorPrinter", "QueryExtendPriterList", MethodEnum.Get, null);
             return ret;
         }
         #endregion
@@ -183,7 +183,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<ExtendPriRespParam> QueryExtendPriterInfo(string spid)
         {
-            var ret = SendApi.HttpRequestFunc<ExtendPriRespParam>("TorPrinter", "QueryExtendPriterInfo", MethodEnum.GET, new { spid = spid });
+            var ret = SendApi.HttpRequestFunc<ExtendPriRespParam>("TorPrinter", "QueryExtendPriterInfo", MethodEnum.Get, new { spid = spid });
             return ret;
         }
         #endregion
@@ -200,7 +200,7 @@ namespace MIVOVEX.BLL
             SetRemarkParam para = new SetRemarkParam();
             para.id = spid;
             para.remark = remark;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetExtendPrinterRemark", MethodEnum.PUT, para);
+            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetExtendPrinterRemark", MethodEnum.Put, para);
             return ret;
         }
         #endregion
@@ -213,7 +213,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<SearchHostPriRespParam> SearchYunPrinterInfo(string printercode)
         {
-            var ret = SendApi.HttpRequestFunc<SearchHostPriRespParam>("TorPrinter", "SearchYunPrinterInfo", MethodEnum.GET, new { printercode = printercode });
+            var ret = SendApi.HttpRequestFunc<SearchHostPriRespParam>("TorPrinter", "SearchYunPrinterInfo", MethodEnum.Get, new { printercode = printercode });
             return ret;
         }
         #endregion
@@ -225,7 +225,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<ExtendJionRespParam> ExtendJionPriterList(ExtendJionPriParam param)
         {
-            var ret = SendApi.HttpRequestFunc<ExtendJionRespParam>("TorPrinter", "ExtendJionPriterList", MethodEnum.POST, param);
+            var ret = SendApi.HttpRequestFunc<ExtendJionRespParam>("TorPrinter", "ExtendJionPriterList", MethodEnum.Post, param);
             return ret;
         }
         #endregion
@@ -239,7 +239,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> ExtendJionPriterList(List<string> param)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("PriTaskQuy", "RetryExtendPrint", MethodEnum.POST, param);
+            var ret = SendApi.HttpRequestFunc<bool>("PriTaskQuy", "RetryExtendPrint", MethodEnum.Post, param);
             return ret;
         }
         #endregion
@@ -267,7 +267,7 @@ namespace MIVOVEX.BLL
             reqparam.QueryFilter.extnickname = extnickname;
             reqparam.QueryFilter.printstatus = printstatus;
             reqparam.QueryFilter.tasksource = tasksource;
-            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "HostPriTaskList", MethodEnum.POST, reqparam);
+            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "HostPriTaskList", MethodEnum.Post, reqparam);
             return ret;
         }
 
@@ -295,7 +295,7 @@ namespace MIVOVEX.BLL
             reqparam.QueryFilter.upid = upid;
             reqparam.QueryFilter.printstatus = printstatus;
             reqparam.QueryFilter.tasksource = tasksource;
-            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "ExtendPriTaskList", MethodEnum.POST, reqparam);
+            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "ExtendPriTaskList", MethodEnum.Post, reqparam);
             return ret;
         }
 

@@ -18,6 +18,9 @@ namespace MIVOVEX.Common
         GuideCancelSharePrinter,
         ShadowGrid,
         Scoket_Online,
-        Scoket_Offline
+        Scoket_Offline,
+        ChangeWinSize,
+        ShowInvalidPage,
+        WxPrintSetEnd
     }
 }

@@ -112,7 +112,7 @@ namespace MIVOVEX.SokCall.SysPri
 
         #endregion
         //打印机
-        SysDllInvoke dllInvoke = new SysDllInvoke(Path.Combine($"{AppDomain.CurrentDomain.BaseDirectory}gjppri", "Cprint.dll"));
+        SysDllInvoke dllInvoke = new SysDllInvoke(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gjppri", "Cprint.dll"));
     }
 }
 
@@ -268,7 +268,7 @@ namespace MIVOVEX.SokCall.Services
             {
                 // A failing .Result throws an AggregateException whose generic text, in either
                 // Chinese or English, is replaced with a network-error message.
-                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors have occurred."))
+                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors occurred."))
                 {
                     throw new Exception("网络请求异常,获取打印任务失败.");
                 }
@@ -321,7 +321,7 @@ namespace MIVOVEX.SokCall.Services
             }
             catch (Exception es)
             {
-                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors have occurred."))
+                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors occurred."))
                 {
                     throw new Exception("网络请求异常,打印任务更新失败.");
                 }
@@ -365,7 +365,7 @@ namespace MIVOVEX.SokCall.Services
             }
             catch (Exception es)
             {
-                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors have occurred."))
+                if (es.Message.Contains("发生一个或多个错误。") || es.Message.Contains("One or more errors occurred."))
                 {
                     throw new Exception("网络请求异常,获取配置信息失败.");
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MIVOVEX.SokCall
 {
-    public class SokEnumn
+    public class SokEnumnModel
     {
 
         //1 表示mqtt触发

@@ -2,7 +2,7 @@ using MIVOVEX.BLL;
 using MIVOVEX.Common;
 using MIVOVEX.Entity;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Threading;
 using System.Windows.Controls;
 
 namespace MIVOVEX.Client.Helper
@@ -33,7 +33,7 @@ namespace MIVOVEX.Client.Helper
                 });
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
-                    MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.PopsetPwdEnter });
+                    MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.ModifyPwd });
                 });
             }
             else if (result.Code == 200)
@@ -43,7 +43,7 @@ namespace MIVOVEX.Client.Helper
                 SetIniFile();
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
-                    MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.HomeEnter });
+                    MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.LoginSuccess });
                 });
             }
         }
@@ -124,7 +124,7 @@ namespace MIVOVEX.Client.Helper
         {
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
-                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.PopForgetPwdEnter });
+                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.ForgetPwd });
             });
         }
     }

@@ -1,7 +1,7 @@
 using MIVOVEX.BLL;
 using MIVOVEX.Common;
 using MIVOVEX.Entity;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Threading;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -24,7 +24,7 @@ namespace MIVOVEX.Client.Helper
                     {
                         switch (arg)
                         {
-                            case SokEnumn.remote_login:
+                            case SokEnumn.ForcedOffline:
                                 TipWinHelper.ConfirmWin("提示", "您的账号在其他设备登录，您已被强制下线.", false, () =>
                                 {
                                     Logger.Info("强制下线。");
@@ -37,7 +37,7 @@ namespace MIVOVEX.Client.Helper
                                     });
                                 });
                                 break;
-                            case SokEnumn.Abnormal_connection_communication:
+                            case SokEnumn.AbnormalCommunication:
                                 Common.Logger.Info("通讯服务异常,重启客服端.");
                                 Util.Restart(() =>
                                 {
@@ -45,19 +45,13 @@ namespace MIVOVEX.Client.Helper
                                 });
                                 break;
 
-                            case SokEnumn.Failed_to_connect_server:
+                            case SokEnumn.TCPMQTTException:
                                 TipWinHelper.ConfirmWin("提示", "连接服务器失败,请稍后再重新登录.", false, () =>
                                 {
                                     if (SSKHander._MqttService != null) SSKHander._MqttService.Disconnect();
 
                                     Process.GetCurrentProcess().Kill();
                                 });
-                                break;
-                            case SokEnumn.receiptLack:
-                                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.CallServerReload_receiptLack }, ConstField.Main);
-                                break;
-                            case SokEnumn.receiptList:   
-                                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.CallServerReload_receiptList }, ConstField.Main);
                                 break;
                         }
                     });

@@ -1,5 +1,5 @@
 using MIVOVEX.Client.ViewModel;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Threading;
 using System;
 using MIVOVEX.Client.View;
 using System.Windows;

@@ -18,6 +18,13 @@ namespace MIVOVEX.Client.View
             model = new AccountLoginViewModel();
             model.view = this;
             this.DataContext = model;
+            // The remembered password is shown in the box; the box's changes go back to the view model.
+            txtPwd.Password = model.Password ?? string.Empty;
+        }
+
+        private void txtPwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            model.Password = txtPwd.Password;
         }
         public bool isAgree
         {

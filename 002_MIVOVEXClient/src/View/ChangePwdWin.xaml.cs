@@ -26,5 +26,15 @@ namespace MIVOVEX.Client.View
             // A left-button press anywhere on the window starts a drag.
             this.DragMoveWindow();
         }
+
+        /// <summary>
+        /// 密码框内容同步到视图模型
+        /// </summary>
+        private void Pwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            model.OldPassword = txtOldPwd.Password;
+            model.NewPassword = txtNewPwd.Password;
+            model.ConfirmPassword = txtConfirmPwd.Password;
+        }
     }
 }

@@ -1,14 +1,10 @@
 using System;
 using MIVOVEX.BLL;
-using MIVOVEX.BLL.AppInteface;
 using MIVOVEX.Client.ViewModel;
 using MIVOVEX.Common;
 using MIVOVEX.Common.Interface;
-using MIVOVEX.Entity.SYS;
-using Hardcodet.Wpf.TaskbarNotification;
 using System.Windows;
 using System.Windows.Input;
-using MIVOVEX.Entity.SYS.Conv_Entity;
 
 namespace MIVOVEX.Client.View
 {
@@ -52,42 +48,40 @@ namespace MIVOVEX.Client.View
         {
             switch (message.messageType)
             {
-                case MessageType.CHANGE_LOGIN_WAY_TO_ACCOUNT:
+                case MessageType.AccountLogin:
                     this.loginMain.Content = new AccountLoginView();
                     break;
-                case MessageType.CHANGE_LOGIN_WAY_TO_WECHAT:
+                case MessageType.WeChatLogin:
                     this.loginMain.Content = new WeChatLoginView();
                     break;
-                case MessageType.ARGEEMENT_CHECKED:
+                case MessageType.Agreement:
                     // Assumes the current login view implements IArgeement and the message carries
                     // a bool.
                     IArgeement iArg = this.loginMain.Content as IArgeement;
                     iArg.isAgree = (bool)message.Message;
                     break;
-                case MessageType.SHOW_LOGIN:
+                case MessageType.HideWaitGrid:
                     model = this.DataContext as LoginViewModel;
-                    // SHOW_LOGIN collapses LoadGrid and HIDE_LOGIN makes it visible; the two are
-                    // inverses.
                     model.LoadGridVisi = Visibility.Collapsed;
                     break;
-                case MessageType.HIDE_LOGIN:
+                case MessageType.ShowWaitGrid:
                     model = this.DataContext as LoginViewModel;
                     model.LoadGridVisi = Visibility.Visible;
                     break;
-                case MessageType.LOGIN_SUCCEED:
+                case MessageType.LoginSuccess:
                     // Hidden first, then the main window opens before this one closes, so a window
                     // stays open throughout the switch.
                     this.Hide();
                     this.ShowMainWindow();
                     this.Close();
                     break;
-                case MessageType.LOGIN_PASSWORD_EXPIRE:
+                case MessageType.ModifyPwd:
                     model = this.DataContext as LoginViewModel;
                     model.LoadGridVisi = Visibility.Collapsed;
                     this.ShowModifyPwdWindow();
                     break;
 
-                case MessageType.FORGETPWD_BEFORE_LOGIN:
+                case MessageType.ForgetPwd:
                     // Opened without a modal wait; each message creates another instance.
                     ForgetPwdWin win = new ForgetPwdWin();
                     win.Show();
@@ -103,6 +97,12 @@ namespace MIVOVEX.Client.View
             MainWindow win = new MainWindow();
             // The new window replaces this closing login window as the application's main window.
             System.Windows.Application.Current.MainWindow = win;
+            // 新手指引只显示一次：未显示过的账户先进入指引，指引结束后由指引窗口显示主窗口
+            if (!AppDataCache.AccountInfo.guide)
+            {
+                new Guide.MainWindowGuide(win).Show();
+                return;
+            }
             win.Show();
         }
 

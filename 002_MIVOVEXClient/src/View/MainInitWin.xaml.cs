@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using MIVOVEX.Client.Util;
 using MIVOVEX.Client.ViewModel;
 using Microsoft.Win32;
 using MIVOVEX.BLL;

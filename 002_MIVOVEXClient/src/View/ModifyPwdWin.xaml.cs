@@ -17,5 +17,11 @@ namespace MIVOVEX.Client.View
             // DataContext is set first, so bindings resolve as the controls are built.
             this.InitializeComponent();
         }
+
+        private void Pwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            model.NewPassword = txtNewPwd.Password;
+            model.ConfirmPassword = txtConfirmPwd.Password;
+        }
     }
 }

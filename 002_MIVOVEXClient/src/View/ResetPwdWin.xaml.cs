@@ -18,5 +18,11 @@ namespace MIVOVEX.Client.View
             this.DataContext = model;
             this.InitializeComponent();
         }
+
+        private void Pwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            model.NewPassword = txtNewPwd.Password;
+            model.ConfirmPassword = txtConfirmPwd.Password;
+        }
     }
 }

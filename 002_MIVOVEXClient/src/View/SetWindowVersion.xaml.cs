@@ -9,7 +9,7 @@ using System.Windows.Controls;
 
 namespace MIVOVEX.Client.View
 {
-    public partial class SetWindowVersion : WindowBase
+    public partial class SetWindowVersion : BaseWindow
     {
 
         SoftUpdateInfo suf;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using MIVOVEX.Client.ViewModel;
-using MIVOVEX.Client.Util;
 
 namespace MIVOVEX.Client.View
 {

@@ -3,8 +3,8 @@ using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Threading.Tasks;
 
@@ -13,7 +13,7 @@ namespace MIVOVEX.Client.ViewModel
     /// <summary>
     /// 账号登录视图模型
     /// </summary>
-    public class AccountLoginViewModel : MvvmLight.ViewModelBase
+    public class AccountLoginViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         #region Fields
 
@@ -168,7 +168,7 @@ namespace MIVOVEX.Client.ViewModel
 
             MessageManager.SendMessage(new MessageEntity
             {
-                messageType = MessageType.WechatLogin
+                messageType = MessageType.WeChatLogin
             });
         }
 

@@ -4,7 +4,7 @@ using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.RequestParam;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -130,6 +130,7 @@ namespace MIVOVEX.Client.ViewModel
                 if (resultModel.Code != 200 || resultModel.Data == null)
                 {
                     ShowTipVisi = Visibility.Visible;
+                    Util.SetTextFocus("txtPrinterCode", mainWin);
                     Logger.Error("查找云打印主机出错。" + resultModel.Msg);
                 }
                 else

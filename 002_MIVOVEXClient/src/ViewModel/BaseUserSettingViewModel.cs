@@ -10,7 +10,7 @@ using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity;
 using MIVOVEX.SokCall;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 
 namespace MIVOVEX.Client.ViewModel
 {
@@ -582,6 +582,10 @@ namespace MIVOVEX.Client.ViewModel
                     TipWinHelper.ConfirmWin("错误提示", "获取程序升级配置文件异常.", true);
                     return;
                 }
+                if (soft.AppVersion <= UpgradeTools.CurrentVersion) {
+                    TipWinHelper.ConfirmWin("提示", "已是最新版本。", true);
+                    return;
+                }
                 SetWindowVersion win = new SetWindowVersion(soft);
                 win.ShowDialog();
             });
@@ -643,11 +647,11 @@ namespace MIVOVEX.Client.ViewModel
                 // No expiry date gives an empty string rather than a formatted date.
                 ExpirseDate = info.vipendtime.HasValue ? info.vipendtime.Value.ToShortDateString() : String.Empty;
                 switch ((int)info.userrole) {
-                    case (int)Enums.EnumUserRole.Master: {
+                    case (int)MIVOVEX.Entity.Enum.UserRole.Host: {
                             UserRole = "(主机)";
                             break;
                         }
-                    case (int)Enums.EnumUserRole.Expand: {
+                    case (int)MIVOVEX.Entity.Enum.UserRole.Extend: {
                             UserRole = "(分机)";
                             break;
                         }

@@ -1,5 +1,5 @@
 using System.Windows;
-using MvvmLight;
+using GalaSoft.MvvmLight;
 
 namespace MIVOVEX.Client.ViewModel {
     /// <summary>
@@ -10,7 +10,7 @@ namespace MIVOVEX.Client.ViewModel {
         /// <summary>
         /// 主窗口
         /// </summary>
-        protected Window mainWin = null;
+        public Window mainWin = null;
 
         /// <summary>
         /// 构造基类

@@ -6,7 +6,7 @@ using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 
 namespace MIVOVEX.Client.ViewModel
 {

@@ -5,8 +5,8 @@ using CefSharp.Wpf;
 using MIVOVEX.BLL;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
-using MvvmLight.Command;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Threading;
 
 namespace MIVOVEX.Client.ViewModel
 {

@@ -6,7 +6,7 @@ using MIVOVEX.BLL;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 
 namespace MIVOVEX.Client.ViewModel
 {

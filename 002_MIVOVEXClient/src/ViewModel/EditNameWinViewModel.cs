@@ -5,7 +5,7 @@ namespace MIVOVEX.Client.ViewModel
     using MIVOVEX.Client.Helper;
     using MIVOVEX.Common;
     using MIVOVEX.Entity.ResponseParam;
-    using MvvmLight.Command;
+    using GalaSoft.MvvmLight.Command;
     using MIVOVEX.BLL;
     using System.Threading.Tasks;
     using MIVOVEX.Common.API;

@@ -8,9 +8,9 @@ using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight;
-using MvvmLight.Command;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Threading;
 
 namespace MIVOVEX.Client.ViewModel
 {
@@ -304,9 +304,9 @@ namespace MIVOVEX.Client.ViewModel
                 return;
             }
             ExtendPrinterEntity entity = null;
-            // Each load replaces the bound collection with a new one, so rows are rebuilt, not
-            // merged.
-            PrinterCollection = new ObservableCollection<ExtendPrinterEntity>();
+            // Each load fills a new collection and raises the change once it is full, so rows are
+            // rebuilt, not merged.
+            printerCollection = new ObservableCollection<ExtendPrinterEntity>();
             foreach (var item in result.Data)
             {
                 entity = new ExtendPrinterEntity();
@@ -321,7 +321,7 @@ namespace MIVOVEX.Client.ViewModel
                 entity.PrinterRemarkName = string.IsNullOrWhiteSpace(item.printerremake) ? item.printername : item.printerremake;
                 entity.State = item.state;
                 entity.UPId = item.upid;
-                entity.UserId = item.upid;
+                entity.UserId = item.userid;
                 // validly decides which of the two markers is visible; each row shows exactly one.
                 if (item.validly)//有效
                 {
@@ -335,6 +335,7 @@ namespace MIVOVEX.Client.ViewModel
                 }
                 PrinterCollection.Add(entity);
             }
+            RaisePropertyChanged("PrinterCollection");
             // An empty list hides the list and the function bar and shows the add-printer panel; a
             // non-empty list does the reverse.
             if (PrinterCollection.Count == 0)

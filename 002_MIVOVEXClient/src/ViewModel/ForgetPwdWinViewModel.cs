@@ -3,7 +3,7 @@ using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using System;
 using System.Net;
 using System.Threading.Tasks;

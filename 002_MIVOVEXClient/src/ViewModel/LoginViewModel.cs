@@ -5,9 +5,9 @@ using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -90,9 +90,9 @@ namespace MIVOVEX.Client.ViewModel
             });
             AgreementCommand = new RelayCommand(() =>
             {
-                // Sends the current IsChecked value with no token as a ChangeAgreement message.
+                // Sends the current IsChecked value with no token as an Agreement message.
                 // Whoever registered for that message decides what the change enables.
-                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.ChangeAgreement, Message = IsChecked });
+                MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.Agreement, Message = IsChecked });
             });
         }
 

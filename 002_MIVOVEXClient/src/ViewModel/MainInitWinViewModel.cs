@@ -1,12 +1,11 @@
 using MIVOVEX.BLL;
 using MIVOVEX.Client.Helper;
-using MIVOVEX.Client.UpgradeHelper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -180,7 +179,7 @@ namespace MIVOVEX.Client.ViewModel
                 }, ConstField.Main);
                 MessageManager.SendMessage(new MessageEntity()
                 {
-                    messageType = MessageType.LoadZJView
+                    messageType = MessageType.HostView
                 }, ConstField.Main);
             }
             else //分机
@@ -191,7 +190,7 @@ namespace MIVOVEX.Client.ViewModel
                 }, ConstField.Main);
                 MessageManager.SendMessage(new MessageEntity()
                 {
-                    messageType = MessageType.LoadFJView
+                    messageType = MessageType.ExtView
                 }, ConstField.Main);
             }
         }

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MvvmLight;
+using GalaSoft.MvvmLight;
 using MIVOVEX.Common;
 using MIVOVEX.BLL;
 using MIVOVEX.Entity;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Threading;
 using MIVOVEX.Client.View;
 using MIVOVEX.Client.Helper;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.ResponseParam;
 using MIVOVEX.Entity.RequestParam;
@@ -24,7 +24,7 @@ namespace MIVOVEX.Client.ViewModel
     /// Host printer page. It lists this machine's printers with shared ones first, and shows the
     /// share quota, the used count and the expiry date.
     /// </summary>
-    public class MainPrinterViewModel : MvvmLight.ViewModelBase
+    public class MainPrinterViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         private UserControl control = null;
         private PrinterBiz pBiz = null;
@@ -419,11 +419,12 @@ namespace MIVOVEX.Client.ViewModel
             List<HostPriRespParam> sharedTmp = rlst.Data.Where(m => m.isshared == 1).OrderByDescending(m => m.printername).ToList();
             List<HostPriRespParam> tmpList = rlst.Data.Where(m => m.isshared != 1).OrderByDescending(m => m.printername).ToList();
 
-            // A new collection is assigned on each load instead of being cleared, so the setter
-            // raises a change and the view rebinds.
-            PrinterCollection = new ObservableCollection<HostPrinterEntity>();
+            // A new collection is filled on each load instead of being cleared, and the change is
+            // raised once it is full, so the view rebinds to the finished list.
+            printerCollection = new ObservableCollection<HostPrinterEntity>();
             SetPrinterCollection(sharedTmp);
             SetPrinterCollection(tmpList);
+            RaisePropertyChanged("PrinterCollection");
             RefreshGridVisi = System.Windows.Visibility.Collapsed;
             LoadGridVisi = System.Windows.Visibility.Collapsed;
         }

@@ -2,9 +2,9 @@ using MIVOVEX.Client.View;
 using MIVOVEX.Common;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Entity.Enum;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
 using System.Windows;
 
 namespace MIVOVEX.Client.ViewModel

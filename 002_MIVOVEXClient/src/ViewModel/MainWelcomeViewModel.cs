@@ -1,6 +1,6 @@
 using System;
-using MvvmLight;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 using MIVOVEX.Client.View;
 using MIVOVEX.Common;
 using MIVOVEX.Entity.Enum;
@@ -15,7 +15,7 @@ namespace MIVOVEX.Client.ViewModel
     /// <summary>
     /// Welcome page. The start button routes the main window by the user's role.
     /// </summary>
-    public class MainWelcomeViewModel : MvvmLight.ViewModelBase
+    public class MainWelcomeViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         private String mivoVexVersion;
         public String MIVOVEXVersion
@@ -37,19 +37,19 @@ namespace MIVOVEX.Client.ViewModel
             {
                 switch (AppDataCache.UserInfo.userrole)
                 {
-                    case UserRole.IsHost://主机.
+                    case UserRole.Host://主机.
                         // The message goes out before the modal init window opens, so the main
                         // window has already switched to the printer page behind the dialog.
-                        MessageEntity mhpent = new MessageEntity() { messageType = MessageType.ShowPrinterPage };//通知主机初始化打印机之后主界面显示首页
+                        MessageEntity mhpent = new MessageEntity() { messageType = MessageType.HostView };//通知主机初始化打印机之后主界面显示首页
                         MessageManager.SendMessage(mhpent, ConstField.Main);
                         var win = new MainInitWin();
                         win.ShowDialog();
                         break;
-                    case UserRole.IsBranch://分机.
-                        MessageEntity mbpent = new MessageEntity() { messageType = MessageType.ShowExcPrinterPage };//通知分机初始化打印机之后主界面显示首页
+                    case UserRole.Extend://分机.
+                        MessageEntity mbpent = new MessageEntity() { messageType = MessageType.ExtView };//通知分机初始化打印机之后主界面显示首页
                         MessageManager.SendMessage(mbpent, ConstField.Main);
                         break;
-                    case UserRole.Invalid://无效.
+                    case UserRole.Init://无效.
                         MessageEntity minv = new MessageEntity() { messageType = MessageType.ShowInvalidPage };//通知无效用户
                         MessageManager.SendMessage(minv, ConstField.Main);
                         break;

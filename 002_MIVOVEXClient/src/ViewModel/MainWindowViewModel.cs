@@ -2,16 +2,16 @@ using MIVOVEX.Client.View;
 using MIVOVEX.Common;
 using MIVOVEX.Entity.Enum;
 using MIVOVEX.Client.Helper;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
 using System;
 using System.Windows.Controls;
 using System.Windows;
 
 namespace MIVOVEX.Client.ViewModel
 {
-    public class MainWindowViewModel : MvvmLight.ViewModelBase
+    public class MainWindowViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         Window mainWin = null;
         public MainWindowViewModel(Window win)
@@ -43,12 +43,12 @@ namespace MIVOVEX.Client.ViewModel
             UserName = AppDataCache.UserInfo.nickname;
             switch (AppDataCache.UserInfo.userrole)
             {
-                case MIVOVEX.Entity.Enum.UserRole.IsHost:
+                case MIVOVEX.Entity.Enum.UserRole.Host:
                     // These role strings are also compared in ShowUserInfoCommand, so change both
                     // places together.
                     UserRole = "(主机)";
                     break;
-                case MIVOVEX.Entity.Enum.UserRole.IsBranch:
+                case MIVOVEX.Entity.Enum.UserRole.Extend:
                     UserRole = "(分机)";
                     break;
                 default:

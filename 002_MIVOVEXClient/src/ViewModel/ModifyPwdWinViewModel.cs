@@ -5,8 +5,8 @@ using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.ResponseParam;
-using MvvmLight;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 
 namespace MIVOVEX.Client.ViewModel {
     /// <summary>

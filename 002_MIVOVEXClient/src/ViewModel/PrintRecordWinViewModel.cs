@@ -1,4 +1,4 @@
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using MIVOVEX.BLL;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
@@ -579,7 +579,7 @@ namespace MIVOVEX.Client.ViewModel
                 // Any state other than these three sets none of the three visibilities here.
                 switch ((PrintState)info.printstatus)
                 {
-                    case PrintState.Error:
+                    case PrintState.Fail:
                         printRecord.FailVisi = Visibility.Visible;
                         printRecord.InPrintVisi = Visibility.Collapsed;
                         printRecord.SuccessVisi = Visibility.Collapsed;

@@ -2,7 +2,7 @@ using MIVOVEX.BLL;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Common;
 using MIVOVEX.Common.API;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

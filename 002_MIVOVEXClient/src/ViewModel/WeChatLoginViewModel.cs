@@ -1,8 +1,7 @@
 using System;
-using MvvmLight;
-using CefSharp;
+using GalaSoft.MvvmLight;
 using CefSharp.Wpf;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using MIVOVEX.Common;
 using System.Windows;
 using MIVOVEX.BLL;
@@ -12,7 +11,7 @@ using MIVOVEX.Entity.ResponseParam;
 using System.Threading.Tasks;
 using MIVOVEX.Client.Helper;
 using MIVOVEX.Entity.RequestParam;
-using MvvmLight.Threading;
+using GalaSoft.MvvmLight.Threading;
 
 namespace MIVOVEX.Client.ViewModel
 {
@@ -20,7 +19,7 @@ namespace MIVOVEX.Client.ViewModel
     /// WeChat QR login in an embedded Chromium browser. When the bind option is saved, login is
     /// attempted automatically with the stored openid.
     /// </summary>
-    public class WeChatLoginViewModel : MvvmLight.ViewModelBase
+    public class WeChatLoginViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         LoginBiz loginBiz = null;
         LoginHelper loginHelper = null;
@@ -141,12 +140,12 @@ namespace MIVOVEX.Client.ViewModel
                 loginHelper.ShowWaitGrid();
                 var resultTask = Task<object>.Factory.StartNew(() =>
                 {
-                    // BindType.Save is sent when the bind box is checked, asking the server to
+                    // BindType.Bind is sent when the bind box is checked, asking the server to
                     // keep the binding for later auto-login.
                     BindType bt = BindType.Default;
                     if (IsChecked)
                     {
-                        bt = BindType.Save;
+                        bt = BindType.Bind;
                     }
                     var result = this.loginBiz.WeChatLogin(code, bt);
                     return result;
@@ -189,7 +188,7 @@ namespace MIVOVEX.Client.ViewModel
                 // If nothing is stored, an empty openid is sent and the server's response decides
                 // what happens.
                 string openid = INIHelper.ReadSysSetIni("WxOpenId", string.Empty);
-                ApiResult<LoginRespParam> loginResult = loginBiz.WechatAutoLogin(openid, BindType.Wechat);
+                ApiResult<LoginRespParam> loginResult = loginBiz.WechatAutoLogin(openid, BindType.Auth);
                 if (loginResult.Code != 200)
                 {
                     loginHelper.HideWaitGrid();
@@ -220,7 +219,7 @@ namespace MIVOVEX.Client.ViewModel
         /// </summary>
         private void ChangeAccountLogin()
         {
-            MessageEntity mpent = new MessageEntity() { messageType = MessageType.ShowLogin };//切换账户
+            MessageEntity mpent = new MessageEntity() { messageType = MessageType.AccountLogin };//切换账户
             MessageManager.SendMessage(mpent);
         }
         /// <summary>

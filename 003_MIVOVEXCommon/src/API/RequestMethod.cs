@@ -29,7 +29,7 @@ namespace MIVOVEX.Common.API
                 content.Headers.ContentType.CharSet = "utf-8";
                 HttpResponseMessage response = client.PostAsync(hostUrl, content).Result;
                 result = response.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(result) || result.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(result) || result.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     result = JsonConvert.SerializeObject(new { Code = response.StatusCode, Msg = response.ReasonPhrase });
                 }
@@ -54,7 +54,7 @@ namespace MIVOVEX.Common.API
                 content.Headers.ContentType.CharSet = "utf-8";
                 HttpResponseMessage response = client.PutAsync(hostUrl, content).Result;
                 result = response.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(result) || result.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(result) || result.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     result = JsonConvert.SerializeObject(new { Code = response.StatusCode, Msg = response.ReasonPhrase });
                 }
@@ -77,7 +77,7 @@ namespace MIVOVEX.Common.API
                 string query = CreateGetStringParam(paramData);
                 HttpResponseMessage response = client.GetAsync(hostUrl + (string.IsNullOrWhiteSpace(query) ? string.Empty : "?" + query)).Result;
                 result = response.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(result) || result.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(result) || result.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     result = JsonConvert.SerializeObject(new { Code = response.StatusCode, Msg = response.ReasonPhrase });
                 }
@@ -100,7 +100,7 @@ namespace MIVOVEX.Common.API
                 string query = CreateGetStringParam(paramData);
                 HttpResponseMessage response = client.DeleteAsync(hostUrl + (string.IsNullOrWhiteSpace(query) ? string.Empty : "?" + query)).Result;
                 result = response.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(result) || result.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(result) || result.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     result = JsonConvert.SerializeObject(new { Code = response.StatusCode, Msg = response.ReasonPhrase });
                 }

@@ -72,7 +72,7 @@ namespace MIVOVEX.Common.API
             catch (Exception ex)
             {
                 Logger.Error("调用接口【" + controllerName + "/" + actionName + "】异常", ex);
-                if (ex.Message.Contains("发生一个或多个错误。") || ex.Message.Contains("One or more errors have occurred."))
+                if (ex.Message.Contains("发生一个或多个错误。") || ex.Message.Contains("One or more errors occurred."))
                 {
                     return new ApiResult<T>() { Code = 500, Msg = "网络请求失败,请重试" };
                 }

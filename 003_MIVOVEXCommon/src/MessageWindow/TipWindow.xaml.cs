@@ -26,7 +26,7 @@ namespace MIVOVEX.Common.MessageWindow
         public TipWindow(string title, Canvas canvas, FrameworkElement uiContent, Action<bool> confirmCallBack, Action cancelCallBack)
         {
             InitializeComponent();
-            model = new TipWindowViewModel(title, canvas, uiContent, confirmCallBack, cancelCallBack);
+            model = new TipWindowViewModel(title, canvas, this, confirmCallBack, cancelCallBack);
             this.DataContext = model;
             this.uiContent = uiContent;
             uiContent.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Stretch);

@@ -4,7 +4,7 @@ using System.Collections.Concurrent;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using MIVOVEX.SokCall.PriScoket.SokSetup;
+using MIVOVEX.SokCall.PriScoket.SokBase;
 using MIVOVEX.SokCall.QCom;
 
 namespace MIVOVEX.SokCall.PriScoket
@@ -54,7 +54,7 @@ namespace MIVOVEX.SokCall.PriScoket
                     Logs.Logger.Info("成功发送认证：" + Encoding.UTF8.GetString(buf));
 
                     //监控链接
-                    SokSetup.sokSetup.SocketClient(act);
+                    SokBase.sokSetup.SocketClient(act);
                 }
                 else
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net.NetworkInformation;
 using System.Timers;
 
@@ -7,9 +8,9 @@ namespace MIVOVEX.SokCall.QCom
     public class NetCommon
     {
         /// <summary>
-        /// Reachability is judged by pinging this public host.
+        /// Reachability is judged by pinging this host: appSettings PingHost, else the public host.
         /// </summary>
-        static string server = "www.baidu.com";
+        static string server = ConfigurationManager.AppSettings["PingHost"] ?? "www.baidu.com";
 
         static Ping p = new Ping();
 

@@ -40,7 +40,7 @@ namespace MIVOVEX.Client.View.Guide
                 case MessageType.WxPrintSetEnd:
                 // Unlike the ExtPrint guide, GuideStart also reveals the tip, not only
                 // WxPrintSetEnd.
-                case MessageType.GuideStart:
+                case MessageType.StartGuide:
                     editModel.GuideTipVisi = Visibility.Visible;
                     break;
             }

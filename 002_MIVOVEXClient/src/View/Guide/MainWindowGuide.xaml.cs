@@ -41,19 +41,19 @@ namespace MIVOVEX.Client.View.Guide
             model = this.DataContext as MainWindowGuideViewModel;
             switch (message.messageType)
             {
-                case MessageType.MainGuide:
+                case MessageType.ShadowGrid:
                     model.ShadowGridVisi = Visibility.Collapsed;
                     canMove = true;
                     break;
 
                 // Both completion and skip end in ShowMainWindow. Only a skip writes the extra
                 // operation log.
-                case MessageType.GuideComplete:
+                case MessageType.CompleteGuide:
                     ShowMainWindow();
                     Logger.Info("完成新手指引");
                     break;
 
-                case MessageType.GuideSkip:
+                case MessageType.SkipShowMain:
                     OpenBiz.WriteOLog("跳过新手指引");
                     Logger.Info("跳过新手指引");
                     ShowMainWindow();
@@ -83,11 +83,11 @@ namespace MIVOVEX.Client.View.Guide
             // get no guide page and no start window.
             switch (AppDataCache.UserInfo.userrole)
             {
-                case MIVOVEX.Entity.Enum.UserRole.Operator:
+                case MIVOVEX.Entity.Enum.UserRole.Host:
                     mainContent.Content = new MainPrinterViewGuide(this);
                     break;
 
-                case MIVOVEX.Entity.Enum.UserRole.Normal:
+                case MIVOVEX.Entity.Enum.UserRole.Extend:
                     mainContent.Content = new ExtPrinterViewGuide(this);
                     break;
             }

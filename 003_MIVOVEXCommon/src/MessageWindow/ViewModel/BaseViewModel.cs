@@ -1,5 +1,5 @@
-using MvvmLight.Command;
-using MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;
 using System.Windows;

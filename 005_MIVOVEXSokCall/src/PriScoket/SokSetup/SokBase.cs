@@ -3,7 +3,7 @@ using System.Threading;
 using MIVOVEX.SokCall.Logs;
 using MIVOVEX.SokCall.QCom;
 
-namespace MIVOVEX.SokCall.PriScoket.SokSetup
+namespace MIVOVEX.SokCall.PriScoket.SokBase
 {
     /// <summary>
     /// Connection setup: waits for reachability, then connects to the socket host.
