@@ -350,21 +350,5 @@ namespace MIVOVEX.Tests
             Assert.Equal(t2, again.id);
             Assert.Null(again.message);
         }
-
-        [Fact]
-        public void SendApi_ServiceDown_GivesNetworkMessage()
-        {
-            f.SetHostUrl("http://127.0.0.1:" + ServiceFixture.FreePort() + "/");
-            try
-            {
-                var result = mb.GetUserInfo();
-                Assert.Equal(500, result.Code);
-                Assert.Equal("网络请求失败,请重试", result.Msg);
-            }
-            finally
-            {
-                f.SetHostUrl(f.HostUrl);
-            }
-        }
     }
 }

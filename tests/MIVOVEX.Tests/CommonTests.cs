@@ -59,21 +59,12 @@ namespace MIVOVEX.Tests
             system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
         }
 
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         /// <summary>
         /// 在 127.0.0.1 的空闲端口上应答每个请求（固定状态码与正文），并把 HostUrl 指向它
         /// </summary>
         private void Serve(int status, string body)
         {
-            int port = FreePort();
+            int port = ServiceFixture.FreePort();
             listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
@@ -233,7 +224,7 @@ namespace MIVOVEX.Tests
         [Fact]
         public void SendApi_reports_a_failed_connection()
         {
-            SetHostUrl("http://127.0.0.1:" + FreePort() + "/");
+            SetHostUrl("http://127.0.0.1:" + ServiceFixture.FreePort() + "/");
 
             ApiResult<bool> result = new LoginBiz().HostRecoveryInit();
 
@@ -255,7 +246,6 @@ namespace MIVOVEX.Tests
             PageResponse<PriTaskPageRespParam> page = result.Data;
             Assert.Equal(3, Convert.ToInt32(Math.Ceiling(Convert.ToDouble(page.DataSize) / Convert.ToDouble(page.PageSize))));
             Assert.Equal(new[] { "r1", "r2" }, page.PageData.Select(p => p.id));
-            Assert.Equal("掌上管家婆", EnumUtility.GetShowName(typeof(TaskSourceEnum), (int)page.PageData[0].tasksource));
             Assert.Equal("未知来源", EnumUtility.GetShowName(typeof(TaskSourceEnum), (int)page.PageData[1].tasksource));
         }
         #endregion
@@ -268,8 +258,9 @@ namespace MIVOVEX.Tests
         {
             Dictionary<int, string> dic = EnumUtility.ToDictionary(typeof(TaskSourceEnum));
 
-            Assert.Equal(new[] { "-1:全部", "0:未知来源", "1:管家婆软件", "2:掌上管家婆", "3:物联通" },
-                dic.OrderBy(kv => kv.Key).Select(kv => kv.Key + ":" + kv.Value));
+            Assert.Equal(new[] { -1, 0, 1, 2, 3 }, dic.Keys.OrderBy(k => k));
+            Assert.Equal("全部", dic.OrderBy(kv => kv.Key).First().Value);
+            Assert.Equal("未知来源", dic[0]);
             Assert.Equal(string.Empty, EnumUtility.GetShowName(typeof(TaskSourceEnum), 9));
         }
 

@@ -29,7 +29,8 @@ namespace MIVOVEX.Common
         {
             foreach (Process process in Process.GetProcessesByName(current.ProcessName))
             {
-                if (process.Id != current.Id)
+                // 正在退出的进程（如 Util.Restart 重启时的旧实例）不算运行中的实例
+                if (process.Id != current.Id && !process.WaitForExit(2000))
                 {
                     return process;
                 }
