@@ -61,8 +61,9 @@ namespace MIVOVEX.Client.ViewModel
             ConfirmVisi = isShowConfirmBtn ? Visibility.Visible : Visibility.Collapsed;
             CancelVisi = isShowCancelBtn ? Visibility.Visible : Visibility.Collapsed;
             CloseVisi = isShowCloseButton ? Visibility.Visible : Visibility.Collapsed;
-            ConfirmCommand = new RelayCommand(() => { CloseWindow(); callback?.Invoke(); });
-            CancelCommand = new RelayCommand(() => { CloseWindow(); cancelback?.Invoke(); });
+            // 命令捕获了回调参数（闭包），RelayCommand 默认只弱引用闭包，须 keepTargetAlive，否则回收后按钮无反应
+            ConfirmCommand = new RelayCommand(() => { CloseWindow(); callback?.Invoke(); }, true);
+            CancelCommand = new RelayCommand(() => { CloseWindow(); cancelback?.Invoke(); }, true);
         }
     }
 

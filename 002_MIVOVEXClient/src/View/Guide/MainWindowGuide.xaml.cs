@@ -79,7 +79,7 @@ namespace MIVOVEX.Client.View.Guide
 
         private void mainWindowGuide_Loaded(object sender, RoutedEventArgs e)
         {
-            // Needs AppDataCache.UserInfo set before Loaded. Roles other than Operator and Normal
+            // Needs AppDataCache.UserInfo set before Loaded. Roles other than Host and Extend
             // get no guide page and no start window.
             switch (AppDataCache.UserInfo.userrole)
             {

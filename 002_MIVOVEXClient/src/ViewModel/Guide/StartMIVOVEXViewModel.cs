@@ -36,6 +36,7 @@ namespace MIVOVEX.Client.ViewModel.Guide
         {
             Msg = msg;
             BtnContent = content;
+            // 命令捕获了构造参数（闭包），须 keepTargetAlive（见 TipBaseViewModel）
             StartCommand = new RelayCommand(() =>
             {
                 CloseWindow();
@@ -45,12 +46,12 @@ namespace MIVOVEX.Client.ViewModel.Guide
                 }
                 //主机、分机指引页面都以此消息显示指引提示
                 MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.WxPrintSetEnd }, msgToken);
-            });
+            }, true);
             SkipCommand = new RelayCommand(() =>
             {
                 CloseWindow();
                 MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.SkipShowMain }, ConstField.MainGuide);
-            });
+            }, true);
         }
     }
 }
