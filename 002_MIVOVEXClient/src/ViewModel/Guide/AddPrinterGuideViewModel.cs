@@ -6,7 +6,7 @@ using System.Windows;
 namespace MIVOVEX.Client.ViewModel.Guide
 {
     /// <summary>
-    /// 添加打印机指引（AddPrinterGuide）绑定视图处理
+    /// 添加打印机指引（AddPrinterGuide）、分机列表指引（FJListWinGuide）绑定视图处理
     /// </summary>
     public class AddPrinterGuideViewModel : BaseViewModel
     {
