@@ -43,9 +43,13 @@ namespace MIVOVEX.Client.ViewModel
         /// </summary>
         public RelayCommand ConfirmCommand { get; private set; }
         /// <summary>
-        /// 取消命令（取消按钮和关闭按钮）：关闭窗口后执行取消回调
+        /// 取消命令（取消按钮）：关闭窗口后执行取消回调
         /// </summary>
         public RelayCommand CancelCommand { get; private set; }
+        /// <summary>
+        /// 关闭命令（关闭按钮）：只关闭窗口
+        /// </summary>
+        public RelayCommand CloseCommand { get; private set; }
         #endregion
 
         /// <summary>
@@ -64,6 +68,7 @@ namespace MIVOVEX.Client.ViewModel
             // 命令捕获了回调参数（闭包），RelayCommand 默认只弱引用闭包，须 keepTargetAlive，否则回收后按钮无反应
             ConfirmCommand = new RelayCommand(() => { CloseWindow(); callback?.Invoke(); }, true);
             CancelCommand = new RelayCommand(() => { CloseWindow(); cancelback?.Invoke(); }, true);
+            CloseCommand = new RelayCommand(CloseWindow);
         }
     }
 
