@@ -122,7 +122,7 @@ namespace MIVOVEX.Service
                 if (t == null) throw new ApiError(404, "未找到该手机号的云平台账号");
                 return new { custid = t.userid, custcode = t.username, custname = t.nickname };
             });
-            // 关联新账号：打印机与分享记录转到新账号，旧账号失效
+            // 关联新账号：打印机与分享记录转到新账号，新账号带上云平台客户号，旧账号失效
             On("Account/RelatedAccountInfo", true, c =>
             {
                 var t = UserById(c.Bare<string>());
@@ -130,7 +130,7 @@ namespace MIVOVEX.Service
                 foreach (var p in printers.Where(p => p.userid == c.User.userid)) p.userid = t.userid;
                 foreach (var s in shares.Where(s => s.userid == c.User.userid)) s.userid = t.userid;
                 foreach (var s in shares.Where(s => s.creatorid == c.User.userid)) s.creatorid = t.userid;
-                c.User.saasuserid = t.userid;
+                c.User.saasuserid = t.saasuserid = t.userid;
                 c.User.isdelete = 1;
                 return true;
             });

@@ -193,6 +193,7 @@ namespace MIVOVEX.Tests
 
             Assert.Equal(403, new LoginBiz().AccountLogin(oldUser, "Pw-123456").Code);
             f.SignIn(newUser);
+            Assert.Equal(cust.custid, mb.GetUserInfo().Data.UserInfo.saasuserid);
             Assert.Equal(3, pb.QueryHostPrinterList("CPU-" + oldUser, "").Data.Count);
         }
 
