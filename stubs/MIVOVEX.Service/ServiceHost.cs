@@ -5,7 +5,7 @@
  *    {HostUrl}{ApiVersion}/{controller}/{action}, replies {Code, Msg, Data}; signed calls are checked
  *    (Sig/Time/Random with UserName or OpenId, as SendApi.GetHeader and SokCall's DefaltHeaders build them);
  *  - the TCP push link SokCall's SupSkt registers on (PushServer.cs) and MQTT publishing through mosquitto;
- *  - the version file ({RemoteUrl}version.xml), the WeChat sign-in stand-in page (/wx/qrconnect, /wx/callback)
+ *  - the upgrade ({RemoteUrl}version.xml and package.zip, from the folder of new program files, setting UpgradeDir), the WeChat sign-in stand-in page (/wx/qrconnect, /wx/callback)
  *    and plain pages for the renew/buy links (/Customer/*);
  *  - stand-in-only calls: StandIn/SubmitPrintTask (a print task entering as from a phone or another program)
  *    and StandIn/SetMembership (only tests/hand trials set membership; it starts unpaid and expired).
@@ -18,8 +18,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -62,6 +65,9 @@ namespace MIVOVEX.Service
         public int HttpPort { get; private set; }
         public string ApiVersion = Setting("ApiVersion", "v1");
         public Action<string> Log = s => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss ") + s);
+
+        /// <summary>升级目录：新版本的程序文件（设置 UpgradeDir，缺省为服务程序旁的 upgrade）</summary>
+        static string UpgradeDir => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Setting("UpgradeDir", "upgrade"));
 
         public static string Setting(string key, string def) => string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings[key]) ? def : ConfigurationManager.AppSettings[key];
 
@@ -145,9 +151,10 @@ namespace MIVOVEX.Service
             }
         }
 
-        static void Write(HttpListenerContext ctx, int status, string type, string text)
+        static void Write(HttpListenerContext ctx, int status, string type, string text) => Write(ctx, status, type, Encoding.UTF8.GetBytes(text));
+
+        static void Write(HttpListenerContext ctx, int status, string type, byte[] b)
         {
-            var b = Encoding.UTF8.GetBytes(text);
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = type + "; charset=utf-8";
             ctx.Response.ContentLength64 = b.Length;
@@ -163,7 +170,10 @@ namespace MIVOVEX.Service
             switch (path.ToLowerInvariant())
             {
                 case "upgrade/version.xml":
-                    Write(ctx, 200, "text/xml", $"<UpdateInfo><AppVersion>{Setting("AppVersion", "1.0.1.0")}</AppVersion><Desc>{WebUtility.HtmlEncode(Setting("AppDesc", "新版本"))}</Desc><PackageUrl>{root}upgrade/package.zip</PackageUrl></UpdateInfo>");
+                    // 版本号取升级目录里 MIVOVEX.Client.exe 的程序集版本；没有新程序时为 0.0.0.0（客户端即为最新）
+                    string exe = Path.Combine(UpgradeDir, "MIVOVEX.Client.exe");
+                    string ver = File.Exists(exe) ? AssemblyName.GetAssemblyName(exe).Version.ToString() : "0.0.0.0";
+                    Write(ctx, 200, "text/xml", $"<UpdateInfo><AppVersion>{ver}</AppVersion><Desc>MIVOVEX {ver}</Desc><PackageUrl>{root}upgrade/package.zip</PackageUrl></UpdateInfo>");
                     return;
                 case "wx/qrconnect":
                     // 每次打开页面发一个新授权码；wxid 选定一个固定的微信用户，缺省为新用户
@@ -178,7 +188,15 @@ namespace MIVOVEX.Service
                     Write(ctx, 200, "text/html", "<html><body>WeChat sign-in stand-in: done</body></html>");
                     return;
                 case "upgrade/package.zip":
-                    Write(ctx, 200, "application/zip", "PK\u0005\u0006" + new string('\0', 18));
+                    // 升级包：把升级目录整个打包，升级程序解压后复制到客户端程序目录
+                    if (!Directory.Exists(UpgradeDir)) break;
+                    string zip = Path.Combine(Path.GetTempPath(), "MIVOVEX.upgrade." + Guid.NewGuid().ToString("N") + ".zip");
+                    try
+                    {
+                        ZipFile.CreateFromDirectory(UpgradeDir, zip);
+                        Write(ctx, 200, "application/zip", File.ReadAllBytes(zip));
+                    }
+                    finally { File.Delete(zip); }
                     return;
             }
             if (path.StartsWith("customer/", StringComparison.OrdinalIgnoreCase))
