@@ -26,7 +26,12 @@ namespace MIVOVEX.Client
         }
         private void App_Exit(object sender, ExitEventArgs e)
         {
-
+            // The password is kept in SysSet.ini while the client runs (requests are signed with
+            // it); without remember-password it does not outlast the session.
+            if (!Convert.ToBoolean(INIHelper.ReadSysSetIni("RememberPwd", "false")))
+            {
+                INIHelper.WriteSysSetIni("UserPwd", string.Empty);
+            }
         }
         private void App_Startup(object sender, StartupEventArgs e)
         {

@@ -157,6 +157,9 @@ namespace MIVOVEX.SokCall.Services
                 }
                 catch (Exception)
                 {
+                    // A client left half built is dropped, and the error reaches the caller.
+                    client = null;
+                    throw;
                 }
                 return client;
             }
@@ -248,7 +251,7 @@ namespace MIVOVEX.SokCall.Services
                 var respBody = respon.Content.ReadAsStringAsync().Result;
                 // An empty body or an HTML page means a gateway or error page rather than the
                 // API's JSON, so the reason phrase is reported instead.
-                if (string.IsNullOrWhiteSpace(respBody) || respBody.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(respBody) || respBody.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     throw new Exception(respon.ReasonPhrase);
                 }
@@ -307,7 +310,7 @@ namespace MIVOVEX.SokCall.Services
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 var respon = _Client.PostAsync($"PriTaskQuy/YuTaskCallBack", content).Result;
                 var respBody = respon.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(respBody) || respBody.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(respBody) || respBody.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     throw new Exception(respon.ReasonPhrase);
                 }
@@ -339,7 +342,7 @@ namespace MIVOVEX.SokCall.Services
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
                 var respon = _Client.GetAsync("PriCofig/YuQurTcpConfig").Result;
                 var respBody = respon.Content.ReadAsStringAsync().Result;
-                if (string.IsNullOrWhiteSpace(respBody) || respBody.Contains("<HTML>"))
+                if (string.IsNullOrWhiteSpace(respBody) || respBody.IndexOf("<html", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     throw new Exception(respon.ReasonPhrase);
                 }

@@ -83,7 +83,9 @@ namespace MIVOVEX.SokCall
             }
             catch (Exception es)
             {
-                throw new Exception(es.Message);
+                // A failure inside WaitAll arrives wrapped; its cause's message is passed on, with
+                // the original as the inner exception.
+                throw new Exception((es as AggregateException)?.GetBaseException().Message ?? es.Message, es);
             }
         }
 

@@ -1,9 +1,9 @@
 // Stand-in for M2Mqtt's MqttClient (uPLibrary.Networking.M2Mqtt; the package is not served): a small
 // working MQTT 3.1.1 client over TcpClient, broker port 1883, with only the members MIVOVEX.SokCall's
 // MqttService calls plus what the service replacement needs to publish (Connect, Publish,
-// Disconnect). QoS 0, 1 and 2 both ways, PINGREQ every keep-alive period. MqttService subscribes
-// before it connects: such a subscription is sent once connected, and Connect returns after its
-// SUBACK. ConnectionClosed is raised once per link, by Disconnect or when the broker ends the link.
+// Disconnect). QoS 0, 1 and 2 both ways, PINGREQ every keep-alive period. Subscribe needs a
+// connected client. ConnectionClosed is raised once per link, by Disconnect or when the broker ends
+// the link.
 // Written from its callers.
 using System;
 using System.Collections.Generic;
@@ -25,8 +25,6 @@ namespace uPLibrary.Networking.M2Mqtt
 
         private readonly string _brokerHostName;
         private readonly object _writeLock = new object();
-        private readonly List<Tuple<ushort, string[], byte[]>> _pendingSubscriptions = new List<Tuple<ushort, string[], byte[]>>();
-        private readonly HashSet<ushort> _subAcked = new HashSet<ushort>();
         private readonly HashSet<ushort> _qos2Received = new HashSet<ushort>();
         private NetworkStream _stream;
         private Timer _keepAlive;
@@ -84,29 +82,13 @@ namespace uPLibrary.Networking.M2Mqtt
             new Thread(() => Receive(stream)) { IsBackground = true }.Start();
             if (keepAlivePeriod > 0)
                 _keepAlive = new Timer(_ => { try { Send(0xC0, new byte[0]); } catch (Exception) { } }, null, keepAlivePeriod * 1000, keepAlivePeriod * 1000);
-
-            Tuple<ushort, string[], byte[]>[] pending;
-            lock (_pendingSubscriptions)
-            {
-                pending = _pendingSubscriptions.ToArray();
-                _pendingSubscriptions.Clear();
-            }
-            foreach (var sub in pending)
-            {
-                SendSubscribe(sub.Item1, sub.Item2, sub.Item3);
-                lock (_subAcked)
-                    while (!_subAcked.Contains(sub.Item1) && Monitor.Wait(_subAcked, WaitMs)) { }
-            }
             return 0;
         }
 
         public ushort Subscribe(string[] topics, byte[] qosLevels)
         {
             var id = NextId();
-            if (IsConnected)
-                SendSubscribe(id, topics, qosLevels);
-            else
-                lock (_pendingSubscriptions) _pendingSubscriptions.Add(Tuple.Create(id, topics, qosLevels));
+            SendSubscribe(id, topics, qosLevels);
             return id;
         }
 
@@ -181,11 +163,6 @@ namespace uPLibrary.Networking.M2Mqtt
                             Send(0x70, IdBytes(Id(body)));
                             break;
                         case 9: // SUBACK
-                            lock (_subAcked)
-                            {
-                                _subAcked.Add(Id(body));
-                                Monitor.PulseAll(_subAcked);
-                            }
                             MqttMsgSubscribed?.Invoke(this, new MqttMsgSubscribedEventArgs());
                             break;
                     }

@@ -3,14 +3,18 @@ using MIVOVEX.Common;
 using MIVOVEX.Entity.RequestParam;
 using MIVOVEX.Entity.ResponseParam;
 using MIVOVEX.SokCall;
+using MIVOVEX.SokCall.Mqtt;
 using MIVOVEX.SokCall.PriScoket;
 using MIVOVEX.SokCall.SysPri;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using uPLibrary.Networking.M2Mqtt;
 using Xunit;
 
 namespace MIVOVEX.Tests
@@ -141,8 +145,8 @@ namespace MIVOVEX.Tests
         }
 
         /// <summary>
-        /// 打印管理器文件不在：回报失败，带改写后的消息。打印管理器每个进程只加载一次（PriSysApI 的单例），
-        /// 这里把单例清空，像新进程第一次打印那样去加载它。
+        /// 打印管理器文件不在：回报失败，带改写后的消息；放回后同一任务再推送（一次推两遍）只打印一次。
+        /// 打印管理器每个进程只加载一次（PriSysApI 的单例），这里把单例清空，像新进程第一次打印那样去加载它。
         /// </summary>
         [Fact]
         public void A_print_without_the_print_manager_is_reported_as_failed_with_its_message()
@@ -151,11 +155,11 @@ namespace MIVOVEX.Tests
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gjppri");
             if (Directory.Exists(dir + ".off")) Directory.Delete(dir + ".off", true);
             Directory.Move(dir, dir + ".off");
+            string data = Data(), id;
             try
             {
                 instance.SetValue(null, null);
-                string data = Data();
-                var r = Reported(Submit("tcp", data));
+                var r = Reported(id = Submit("tcp", data));
 
                 Assert.Equal(0, r.printstatus);
                 Assert.StartsWith("打印管理器文件丢失，", r.message);
@@ -166,6 +170,67 @@ namespace MIVOVEX.Tests
             {
                 Directory.Move(dir + ".off", dir);
                 instance.SetValue(null, null);
+            }
+
+            Assert.True(f.Host.PushTasks(session.UserId, new List<string> { id, id }));
+            WaitFor(() => Jobs(data).Length == 1);
+            // A later task is printed and reported, so the second copy has been handled by then.
+            Assert.Equal(1, Reported(Submit("tcp", Data())).printstatus);
+            Assert.Single(Jobs(data));
+        }
+
+        /// <summary>
+        /// 消息服务（MqttService 单例，即会话的 MQTT 链路）的恢复：用尽重试次数后再连仍会去连；Disconnect 后再连上的链路
+        /// 被代理断开（另一客户端用了同一 ClientId）时会重连，并重新订阅，MQTT 推来的任务照常打印。
+        /// </summary>
+        [Fact]
+        public void The_MQTT_link_connects_again_after_exhausted_attempts_a_disconnect_and_a_drop()
+        {
+            var mq = SSKHander._MqttService;
+            var ob = mq._mqttOb;
+            var events = new List<SokEnumn>();
+            Action<SokEnumn> act = e => { lock (events) events.Add(e); };
+            Func<int> online = () => { lock (events) return events.Count(e => e == SokEnumn.MQTTTCP_Online); };
+
+            // as after five failed attempts: this call gives up, the next one connects
+            typeof(MqttService).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mq, 5);
+            mq.DefaultConnection(ob, act);
+            Assert.True(Has(events, SokEnumn.TCPMQTTException));
+            mq.DefaultConnection(ob, act);
+            Assert.Equal(1, online());
+
+            mq.Disconnect();
+            mq.DefaultConnection(ob, act);
+            Assert.Equal(2, online());
+            new MqttClient(ob.BrokerUrl).Connect(ob.ClientId, ob.UserName, ob.Pwd, true, 60);
+            WaitFor(() => online() == 3);
+
+            Assert.Equal(1, Reported(Submit("mqtt", Data())).printstatus);
+        }
+
+        /// <summary>
+        /// SockClient：已连通时再 Connect（链路监控每次检测都会调用）保留原连接；对端关闭连接后，再 Connect 建立新连接。
+        /// </summary>
+        [Fact]
+        public void A_socket_client_keeps_its_live_link_and_connects_anew_once_the_server_closed_it()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            int port = ((IPEndPoint)server.LocalEndpoint).Port;
+            try
+            {
+                var client = new SockClient();
+                Assert.True(client.Connect("127.0.0.1", port, e => { }));
+                var first = server.AcceptTcpClient();
+                Assert.True(client.Connect("127.0.0.1", port, e => { }));
+                Assert.False(server.Pending());
+
+                first.Close();
+                WaitFor(() => client.Connect("127.0.0.1", port, e => { }) && server.Pending());
+            }
+            finally
+            {
+                server.Stop();
             }
         }
 

@@ -19,10 +19,7 @@ namespace MIVOVEX.Client.Helper
             {
                 TipWinHelper.ConfirmWin("提示", result?.Msg);
                 Logger.Error(result?.Msg);
-                if (result == null)
-                {
-                    return;
-                }
+                return;
             }
 
             if (uc != null && (result.Data == null || result.Data.AccountInfo?.ismodify !=1))

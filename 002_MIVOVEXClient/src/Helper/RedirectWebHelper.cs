@@ -79,9 +79,13 @@ namespace MIVOVEX.Client.Helper
             try
             {
                 MIVOVEX.BLL.OpenBiz.WriteOLog("云打印帮助中心");
-                Process.Start(Path.Combine(Environment.CurrentDirectory, @"Resources", @"示例云打印机2.0操作手册(客户端）.pdf"));
+                Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources", @"示例云打印机2.0操作手册(客户端）.pdf"));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.Error("打开帮助中心出错。", ex);
+                TipWinHelper.ConfirmWin("提示", "发生错误。");
+            }
         }
 
         /// <summary>
@@ -92,9 +96,13 @@ namespace MIVOVEX.Client.Helper
             try
             {
                 MIVOVEX.BLL.OpenBiz.WriteOLog("移动打印帮助中心");
-                Process.Start(Path.Combine(Environment.CurrentDirectory, @"Resources", @"移动云打印配置流程.pdf"));
+                Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources", @"移动云打印配置流程.pdf"));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.Error("打开移动打印帮助出错。", ex);
+                TipWinHelper.ConfirmWin("提示", "发生错误。");
+            }
         }
 
 

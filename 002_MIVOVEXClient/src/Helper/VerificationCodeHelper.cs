@@ -8,6 +8,7 @@ namespace MIVOVEX.Client.Helper
     public sealed class VerificationCodeHelper
     {
         private static string staticCode = string.Empty;
+        private static string staticPhone = string.Empty;
         private Action callBack = null;
         private Timer timer = null;
         private TimeSpan defaultTS = default(TimeSpan);
@@ -37,17 +38,24 @@ namespace MIVOVEX.Client.Helper
             {
                 throw new ArgumentException("电话号码不正确！");
             }
+            string errMsg = null;
             var getCodeTask = Task<string>.Factory.StartNew(() =>
             {
                 BLL.OpenBiz bll = new BLL.OpenBiz();
                 var result = bll.SendValidCode(phoneNumber);
                 if (result == null || result.Code != 200)
                 {
+                    errMsg = result?.Msg;
                     return string.Empty;
                 }
                 return result.Data;
             });
             staticCode = getCodeTask.Result;
+            staticPhone = phoneNumber;
+            if (string.IsNullOrWhiteSpace(staticCode))
+            {
+                throw new Exception(errMsg ?? "获取验证码失败！");
+            }
             SetCodeValidity(timeSpan);
         }
 
@@ -69,8 +77,9 @@ namespace MIVOVEX.Client.Helper
         /// </summary>
         /// <param name="code">原始验证码</param>
         /// <param name="errorMsg">如果不正确的提示</param>
+        /// <param name="phoneNumber">使用验证码的电话号码（给出时须是接收验证码的号码）</param>
         /// <returns></returns>
-        public bool CheckVerificationCode(string code,out string errorMsg)
+        public bool CheckVerificationCode(string code,out string errorMsg, string phoneNumber = null)
         {
             errorMsg = string.Empty;
             if (string.IsNullOrWhiteSpace(code))
@@ -84,7 +93,7 @@ namespace MIVOVEX.Client.Helper
                 return false;
             }
             //保存当前验证结果
-            bool isValidity = code.Equals(staticCode);
+            bool isValidity = code.Equals(staticCode) && (phoneNumber == null || phoneNumber == staticPhone);
 
             //清除计时器事件
             staticCode = string.Empty;

@@ -54,7 +54,7 @@ namespace MIVOVEX.Client.ViewModel
             Account = INIHelper.ReadSysSetIni("UserName", string.Empty);
             IsAutoLogin = Convert.ToBoolean(INIHelper.ReadSysSetIni("AutoLogin", "false"));
             IsRemember = Convert.ToBoolean(INIHelper.ReadSysSetIni("RememberPwd", "false"));
-            IsAutoLogin = IsRemember;
+            IsAutoLogin = IsAutoLogin && IsRemember;
 
             if (IsRemember)
             {
@@ -146,7 +146,12 @@ namespace MIVOVEX.Client.ViewModel
 
                         Logger.Info("账号登录成功。");
                     }
-                });
+                }).ContinueWith(t =>
+                {
+                    loginHelper.HideWaitGrid();
+                    Logger.Error("账号登录出错。", t.Exception.GetBaseException());
+                    TipWinHelper.ConfirmWin("提示", t.Exception.GetBaseException().Message);
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {

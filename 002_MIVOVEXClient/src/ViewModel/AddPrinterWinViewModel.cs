@@ -162,7 +162,7 @@ namespace MIVOVEX.Client.ViewModel
             });
 
             ApiResult<ExtendJionRespParam> resultModel = task.Result;
-            if (resultModel.Code != 200 || !resultModel.Data.Result)
+            if (resultModel.Code != 200 || resultModel.Data == null || !resultModel.Data.Result)
             {
                 Logger.Error("添加云打印主机出错。" + resultModel.Msg);
                 TipWinHelper.ConfirmWin("提示", resultModel.Msg);

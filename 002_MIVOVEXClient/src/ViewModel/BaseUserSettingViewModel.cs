@@ -729,9 +729,9 @@ namespace MIVOVEX.Client.ViewModel
         private void SetAutoLogin() {
             var isauto = Convert.ToBoolean(INIHelper.ReadSysSetIni("AutoLogin", "false"));
             var remb = Convert.ToBoolean(INIHelper.ReadSysSetIni("RememberPwd", "false"));
-            // The auto-login display follows RememberPwd; SysSetting always writes the two keys
-            // together.
-            isauto = remb;
+            // Auto-login is shown on only with RememberPwd; SysSetting always writes the two keys
+            // together, while the login view may save remember-password without auto-login.
+            isauto = isauto && remb;
             var acctPwd = INIHelper.ReadSysSetIni("UserPwd", String.Empty);
             var acctName = INIHelper.ReadSysSetIni("UserName", String.Empty);
             var isWetChatLogin = Convert.ToBoolean(INIHelper.ReadSysSetIni("IsWechatLogin", "false"));
@@ -800,9 +800,13 @@ namespace MIVOVEX.Client.ViewModel
                     INIHelper.WriteSysSetIni("AutoLogin", "true");
                     break;
 
+                // Turning off auto-login also turns off remember-password, in the display as in
+                // the INI.
                 case "dkAuto":
                     QXAutoVisi = Visibility.Visible;
                     DKAutoVisi = Visibility.Collapsed;
+                    QXRememberVisi = Visibility.Visible;
+                    DKRememberVisi = Visibility.Collapsed;
                     INIHelper.WriteSysSetIni("RememberPwd", "false");
                     INIHelper.WriteSysSetIni("AutoLogin", "false");
                     break;
@@ -828,7 +832,8 @@ namespace MIVOVEX.Client.ViewModel
                 case "qxAudit":
                     QXAuditVisi = Visibility.Collapsed;
                     DKAuditVisi = Visibility.Visible;
-                    // The visibilities above are already flipped before the server is called.
+                    // The visibilities above are flipped before the server is called; SetAudit
+                    // flips them back when the change fails.
                     SetAudit(true);
                     break;
 
@@ -864,6 +869,8 @@ namespace MIVOVEX.Client.ViewModel
                 if (apiResult.Code != 200) {
                     Logger.Error("设置自动审核异常：" + apiResult.Msg);
                     TipWinHelper.ConfirmWin("错误", apiResult.Msg, true);
+                    QXAuditVisi = isAudit ? Visibility.Visible : Visibility.Collapsed;
+                    DKAuditVisi = isAudit ? Visibility.Collapsed : Visibility.Visible;
                     return;
                 }
                 // The cache is replaced with copies of the server's account and user data.
@@ -875,6 +882,8 @@ namespace MIVOVEX.Client.ViewModel
             } catch (Exception ex) {
                 Logger.Error("设置自动审核异常。", ex);
                 TipWinHelper.ConfirmWin("错误", ex.Message, true);
+                QXAuditVisi = isAudit ? Visibility.Visible : Visibility.Collapsed;
+                DKAuditVisi = isAudit ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 

@@ -94,7 +94,8 @@ namespace MIVOVEX.Client.ViewModel
         private MainBiz mBiz = null;
         private DispatcherTimer contentTimer = null;
         /// <summary>
-        /// Seconds shown on the verify-code button; uint, decremented once per timer tick.
+        /// Seconds shown on the verify-code button; uint, set to 120 when a code is requested and
+        /// decremented once per timer tick down to 0.
         /// </summary>
         private uint BaseContentTime = 120;
         #region 构造函数
@@ -195,7 +196,7 @@ namespace MIVOVEX.Client.ViewModel
             string errMsg = string.Empty;
             // The helper keeps the requested code; errMsg carries its reason for rejecting the
             // input.
-            var result = VerificationCodeHelper.Instence.CheckVerificationCode(VerifyCode, out errMsg);
+            var result = VerificationCodeHelper.Instence.CheckVerificationCode(VerifyCode, out errMsg, PhoneNum);
             if (!result)
             {
                 // errMsg may be null; it is then logged as an empty string.
@@ -220,7 +221,7 @@ namespace MIVOVEX.Client.ViewModel
         void ContentTimer_Tick(object sender, EventArgs e)
         {
             VerifyBtnContent = string.Format("获取验证码({0})", BaseContentTime);
-            BaseContentTime--;
+            if (BaseContentTime > 0) BaseContentTime--;
         }
         /// <summary>
         /// 获取验证码
@@ -246,6 +247,7 @@ namespace MIVOVEX.Client.ViewModel
                     contentTimer.Stop();
                 });
                 // The countdown starts and the button is disabled right after the request is made.
+                BaseContentTime = 120;
                 contentTimer.Start();
                 EnlableVerifyBtn = false;
                 Util.SetTextFocus("txtVerifyCode", mainWin);

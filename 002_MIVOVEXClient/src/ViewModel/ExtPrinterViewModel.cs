@@ -155,7 +155,7 @@ namespace MIVOVEX.Client.ViewModel
             RefreshGridVisi = Visibility.Collapsed;
             LoadGridVisi = Visibility.Visible;
             // LoadExtPrinter runs at once if constructed on the UI thread, otherwise it is queued
-            // to it. The loading overlay set above stays visible until a load succeeds.
+            // to it. The loading overlay set above stays visible until the load ends.
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 LoadExtPrinter();
@@ -225,8 +225,7 @@ namespace MIVOVEX.Client.ViewModel
 
             RefreshExtPrinter = new RelayCommand(() =>
             {
-                // The refresh overlay shows at once; LoadExtPrinter hides it after a successful
-                // load.
+                // The refresh overlay shows at once; LoadExtPrinter hides it when the load ends.
                 RefreshGridVisi = Visibility.Visible;
                 Task.Factory.StartNew(() => LoadExtPrinter());
             });
@@ -301,6 +300,8 @@ namespace MIVOVEX.Client.ViewModel
             {
                 Logger.Error("获取分机端打印机列表出错:" + result.Msg);
                 TipWinHelper.ConfirmWin("提示", result.Msg, true);
+                RefreshGridVisi = Visibility.Collapsed;
+                LoadGridVisi = Visibility.Collapsed;
                 return;
             }
             ExtendPrinterEntity entity = null;
@@ -350,7 +351,7 @@ namespace MIVOVEX.Client.ViewModel
                 AddPrinterGridVisi = Visibility.Collapsed;
                 FunctionBarVisi = Visibility.Visible;
             }
-            // Both overlays are cleared only on this successful path.
+            // Both overlays are cleared here and on the failure path above.
             RefreshGridVisi = Visibility.Collapsed;
             LoadGridVisi = Visibility.Collapsed;
         }

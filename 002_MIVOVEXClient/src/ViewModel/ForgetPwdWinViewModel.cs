@@ -180,7 +180,7 @@ namespace MIVOVEX.Client.ViewModel
         void ContentTimer_Tick(object sender, EventArgs e)
         {
             VerifyBtnContent = string.Format("获取验证码({0})", BaseContentTime);
-            BaseContentTime--;
+            if (BaseContentTime > 0) BaseContentTime--;
         }
         #endregion
     }

@@ -125,7 +125,7 @@ namespace MIVOVEX.Client.ViewModel
             DISKCODE = Util.GetDiskDriveCode();
             pBiz = new PrinterBiz();
             // The refresh overlay starts hidden. RefreshPrinterCommand shows it, and LoadPrinter
-            // collapses it after rebuilding the list.
+            // collapses it after rebuilding the list or failing to load it.
             RefreshGridVisi = System.Windows.Visibility.Collapsed;
             InitPrinterInfo();
             RefreshAuditPrinterCount();
@@ -386,6 +386,7 @@ namespace MIVOVEX.Client.ViewModel
                 {
                     Logger.Error("初始化主机打印机出错:" + rlst.Msg);
                     TipWinHelper.ConfirmWin("提示", rlst.Msg, true, null);
+                    LoadGridVisi = System.Windows.Visibility.Collapsed;
                     return;
                 }
                 // Switch back to the UI thread because LoadPrinter replaces the bound collection
@@ -412,6 +413,8 @@ namespace MIVOVEX.Client.ViewModel
             {
                 Logger.Error("加载主机打印机出错。" + rlst.Msg);
                 TipWinHelper.ConfirmWin("提示", rlst.Msg, true, null);
+                RefreshGridVisi = System.Windows.Visibility.Collapsed;
+                LoadGridVisi = System.Windows.Visibility.Collapsed;
                 return;
             }
             // Shared printers come first, and each group is sorted by name in descending order.

@@ -348,7 +348,7 @@ namespace MIVOVEX.Client.ViewModel
             RefreshRecordCommand = new RelayCommand(() =>
             {
                 // Hides the grid and shows the refresh indicator. LoadPrintRecord swaps them back
-                // only when the load succeeds.
+                // when the load ends.
                 RefreshGridVisi = Visibility.Visible;
                 ShowDataGridVisi = Visibility.Collapsed;
                 LoadPrintRecord(SearchUserName);
@@ -432,8 +432,10 @@ namespace MIVOVEX.Client.ViewModel
             {
                 OpenBiz.WriteOLog("重新打印");
 
-                // The host path ignores the callback result, so no failure reaches the user from
-                // here.
+                // The host path prints in the background and its callback only reports the server
+                // update, so no print failure reaches the user from here. A failed extension request
+                // shows its message and no "sent" confirmation.
+                bool sent = true;
                 if (isHost)
                 {
                     Task task1 = Task.Factory.StartNew(() =>
@@ -449,17 +451,18 @@ namespace MIVOVEX.Client.ViewModel
                     Task reStartTask = Task.Factory.StartNew(() =>
                         {
                             ApiResult<bool> result = pBiz.ExtendJionPriterList(lstTaskIds);
-                            // A null result is treated as success. Only a non-200 code is logged
-                            // and shown, and the "sent" confirmation below still appears
-                            // afterwards.
-                            if (result != null && result.Code != 200)
+                            // A null result or a non-200 code is logged and shown.
+                            if (result == null || result.Code != 200)
                             {
-                                Logger.Info(string.Format("消息:{0},Code:{1}", result.Msg, result.Code));
-                                TipWinHelper.ConfirmWin("提示", result.Msg ?? "", true, null);
+                                sent = false;
+                                Logger.Info(string.Format("消息:{0},Code:{1}", result?.Msg, result?.Code));
+                                TipWinHelper.ConfirmWin("提示", result?.Msg ?? "", true, null);
                             }
                         });
                     Task.WaitAll(new[] { reStartTask });
                 }
+                if (!sent)
+                    return;
                 // Blocks the calling thread for two seconds before the confirmation. The list
                 // reloads only when the confirmation callback runs.
                 Thread.Sleep(2000);
@@ -537,18 +540,22 @@ namespace MIVOVEX.Client.ViewModel
             });
             var apiResult = task.Result;
             // On a code other than 200 the previous list, totals and page index stay as they were.
-            // Both early returns also skip the visibility reset at the end, so a refresh started
-            // by RefreshRecordCommand keeps its indicator shown.
+            // Both early returns restore the grid, so a refresh started by RefreshRecordCommand
+            // does not keep its indicator shown.
             if (apiResult.Code != 200)
             {
                 Logger.Error("获取主机打印记录出错。" + apiResult.Msg);
                 TipWinHelper.ConfirmWin("提示", apiResult.Msg, true, null);
+                RefreshGridVisi = Visibility.Collapsed;
+                ShowDataGridVisi = Visibility.Visible;
                 return;
             }
             if (apiResult.Data == null || apiResult.Data.PageData == null)
             {
                 Logger.Error("获取主机打印记录出错。");
                 TipWinHelper.ConfirmWin("提示", "获取主机打印记录出错。", true, null);
+                RefreshGridVisi = Visibility.Collapsed;
+                ShowDataGridVisi = Visibility.Visible;
                 return;
             }
             // The page count uses the page size returned by the server, not PageSize. For example,

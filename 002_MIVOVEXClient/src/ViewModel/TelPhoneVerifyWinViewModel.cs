@@ -141,7 +141,7 @@ namespace MIVOVEX.Client.ViewModel
         private bool CheckVerifyCode()
         {
             string mes = string.Empty;
-            bool ret = VerificationCodeHelper.Instence.CheckVerificationCode(VerifyCode, out mes);
+            bool ret = VerificationCodeHelper.Instence.CheckVerificationCode(VerifyCode, out mes, PhoneNum);
             if (!ret)
             {
                 Logger.Error(mes ?? "");
@@ -162,7 +162,7 @@ namespace MIVOVEX.Client.ViewModel
         void ContentTimer_Tick(object sender, EventArgs e)
         {
             VerifyBtnContent = string.Format("获取验证码({0})", BaseContentTime);
-            BaseContentTime--;
+            if (BaseContentTime > 0) BaseContentTime--;
         }
 
         #endregion

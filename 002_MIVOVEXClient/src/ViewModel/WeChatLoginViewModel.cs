@@ -182,7 +182,8 @@ namespace MIVOVEX.Client.ViewModel
         {
             loginHelper.ShowWaitGrid();
             // The call runs on a pool thread. On failure, the visibility and dialog calls below
-            // are made from that thread.
+            // are made from that thread; an exception shows its message and falls back to the QR
+            // code the same way.
             Task.Factory.StartNew(() =>
             {
                 // If nothing is stored, an empty openid is sent and the server's response decides
@@ -202,7 +203,12 @@ namespace MIVOVEX.Client.ViewModel
                 INIHelper.WriteSysSetIni("IsWechatLogin", "true");
                 new LoginHelper().HandleLoginResult(loginResult, null);
                 Logger.Info("微信登录成功。");
-            });
+            }).ContinueWith(t =>
+            {
+                Logger.Error("微信登录出错。", t.Exception.GetBaseException());
+                TipWinHelper.ConfirmWin("提示", t.Exception.GetBaseException().Message, true, null);
+                RefreshScanQr();
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>

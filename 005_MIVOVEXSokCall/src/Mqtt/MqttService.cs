@@ -22,8 +22,8 @@ namespace MIVOVEX.SokCall.Mqtt
         private static readonly object LockObject = new object();
 
         /// <summary>
-        /// Static and never reset, so once Disconnect has been called, later drops on any instance
-        /// stop reconnecting for the rest of the process.
+        /// Set by Disconnect so the close that follows does not reconnect; DefaultConnection clears
+        /// it again, so a link connected later reconnects when it drops.
         /// </summary>
         private static bool IsCloseMqq = false;
         private Action<SokEnumn> _actInvoke;
@@ -71,16 +71,14 @@ namespace MIVOVEX.SokCall.Mqtt
                         client.MqttMsgUnsubscribed += client_MqttMsgUnsubscribed;
                         client.MqttMsgPublished += client_MqttMsgPublished;
                         client.ConnectionClosed += client_ConnectionClosed;
-                        // Subscribes before connecting, and only on the first construction, so a
-                        // reconnect does not subscribe again here.
-                        client.Subscribe(_mqttOb.Topic.ToArray(), _mqttOb.QosLevels);
                     }
 
                     if (client.IsConnected == false)
                     {
                         // The clean session setting applies on each connect. With the default of
-                        // true, subscriptions may not survive a reconnect.
+                        // true, subscriptions do not survive a reconnect, so each connect subscribes.
                         var connectAc = client.Connect(_mqttOb.ClientId, _mqttOb.UserName, _mqttOb.Pwd, _mqttOb.CleanSession, _mqttOb.keepAlivePeriod);
+                        client.Subscribe(_mqttOb.Topic.ToArray(), _mqttOb.QosLevels);
                     }
                     return client.IsConnected;
                 }
@@ -105,15 +103,17 @@ namespace MIVOVEX.SokCall.Mqtt
             Invalid(_mqttOb);
             this._mqttOb = _mqttOb;
             this._actInvoke = actInvoke;
+            IsCloseMqq = false;
 
             while (true)
             {
-                // The counter is kept across calls and reset only on success. After a final
-                // failure it stays above the limit, so a later call fails at once.
+                // The counter is reset on success and after the final failure, so each call gets
+                // the full number of attempts.
                 count++;
                 if (count > totalcount)
                 {
                     Logger.Info($"【消息服务】连接消息服务已经超过最大连接次数,连接失败，请重新登录");
+                    count = 0;
                     _actInvoke.Invoke(SokEnumn.TCPMQTTException);
                     break;
                 }

@@ -2,6 +2,7 @@ using SuperSocket.ClientEngine;
 using SuperSocket.ProtoBase;
 using System;
 using System.Text;
+using System.Threading;
 
 namespace MIVOVEX.SokCall.PriScoket
 {
@@ -88,7 +89,7 @@ namespace MIVOVEX.SokCall.PriScoket
             string data = string.Empty;
             client.Initialize(new ReceiveFilter(), request => {
                 data = request.Key;
-                canWwait = false;
+                Volatile.Write(ref canWwait, false);
             });
 
             var result1 = client.ConnectAsync(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_host), _port)).Result;
@@ -96,10 +97,14 @@ namespace MIVOVEX.SokCall.PriScoket
             SendMsg(client, content);
             var endtime = DateTime.Now.AddSeconds(10);
             // Busy-waits until the receive callback clears the flag, or until 10 seconds have
-            // passed. On timeout the method returns early and never closes this client.
-            while (canWwait)
+            // passed. On timeout the client is closed before returning.
+            while (Volatile.Read(ref canWwait))
             {
-                if (DateTime.Now > endtime) return "tcp error:请求超时";
+                if (DateTime.Now > endtime)
+                {
+                    client.Close();
+                    return "tcp error:请求超时";
+                }
             }
             client.Close();
             result = true;

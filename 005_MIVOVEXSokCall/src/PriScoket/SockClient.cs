@@ -27,12 +27,15 @@ namespace MIVOVEX.SokCall.PriScoket
         }
 
         /// <summary>
-        /// Returns false on an ordinary failure; SokCallExceptio is thrown on to the caller.
+        /// Returns false on an ordinary failure; SokCallExceptio is thrown on to the caller. A live
+        /// link is kept as it is; otherwise the old client is closed and a new one connects.
         /// </summary>
         public bool Connect(string ip, int port,Action<SokEnumn> act)
         {
             try
             {
+                if (_teClientConnect != null && _teClientConnect.Connected) return true;
+                _teClientConnect?.Close();
                 _teClientConnect = new TcpClient();
 
                 _teClientConnect.Connect(ip, port);

@@ -39,10 +39,11 @@ namespace MIVOVEX.SokCall.PriScoket
                         _stream.ReadTimeout = 2000;
                         if (_stream.CanRead)//判断服务端是否发送数据 如果数据可读的时候 是选择同步读取数据还是异步读取数据
                         {
-                            // A new read is started every 2.5 s whether or not the last one has
-                            // finished.
-                            _stream.BeginRead(ptask.buffer, 0, ptask.buffer.Length,
+                            // The next read starts only once this one has finished, so reads never
+                            // overlap in the shared buffer.
+                            var ar = _stream.BeginRead(ptask.buffer, 0, ptask.buffer.Length,
                                             new AsyncCallback(CallBackAsyncEvet), (ptask.buffer, ptask.cts));
+                            ar.AsyncWaitHandle.WaitOne();
                         }
                         else
                             act(null);
@@ -50,8 +51,8 @@ namespace MIVOVEX.SokCall.PriScoket
                     }
                     catch (Exception)
                     {
-                        // Errors restart the loop at once, without the delay.
-                        continue;
+                        // The stream is closed or the link is broken: the loop ends.
+                        break;
                     }
                 }
             });
@@ -64,7 +65,16 @@ namespace MIVOVEX.SokCall.PriScoket
             // State is the (buffer, source) tuple passed to BeginRead.
             var res = ((byte[] bufferRecv, System.Threading.CancellationTokenSource CancellationToken))ar.AsyncState;
 
-            var bytesread = _stream.EndRead(ar);
+            int bytesread;
+            try
+            {
+                bytesread = _stream.EndRead(ar);
+            }
+            catch (Exception)
+            {
+                // Reset or closed while the read was pending.
+                bytesread = 0;
+            }
 
             if (bytesread > 0)
             {
@@ -79,6 +89,10 @@ namespace MIVOVEX.SokCall.PriScoket
                     CancellationToken = res.CancellationToken.Token
                 });
             }
+            else
+                // The remote side has closed the link: closing the stream ends the read loop and
+                // lets the client see it is no longer connected.
+                _stream.Close();
         }
 
 

@@ -284,15 +284,16 @@ namespace MIVOVEX.SokCall.PriScoket
         #region  心跳 
 
         /// <summary>
-        /// Runs every 60 seconds. Sends a heartbeat only when the whole number of minutes since the
-        /// last receive plus Heartime truncates to 0. With Heartime 10 and the last receive 10m30s
-        /// ago, that is 0, so it sends. At 11m30s ago it is 1, so it stays silent.
+        /// Runs every 60 seconds. Sends a heartbeat once the whole number of minutes since the
+        /// last receive plus Heartime truncates to 0 or more. With Heartime 10 and the last receive
+        /// 10m30s ago, that is 0, so it sends; at 11m30s ago it is 1, so it sends again while the
+        /// server stays silent. At 8m30s ago it is -1, so it waits.
         /// </summary>
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             var checkdate = _socketSDK._lastreceivingtime.AddMinutes(Heartime);
             var time = (int)(DateTime.Now - checkdate).TotalMinutes;
-            if (time == 0)
+            if (time >= 0)
             {
                 var obj = new { userid = SSKHander.configModel.tcpConf.userid, msgtype = MsgType.HeartBeat, content = "" };
                 SendMessage(string.Empty, obj);

@@ -30,8 +30,8 @@ namespace MIVOVEX.SokCall.SysPri
     public class ProketPri
     {
         /// <summary>
-        /// IDs of jobs already printed, so a repeated notification does not print twice. The list
-        /// is shared across tasks without a lock.
+        /// IDs of jobs printed or being printed, so a repeated notification does not print twice.
+        /// The list is shared across tasks and used under its own lock.
         /// </summary>
         public static List<string> _taskCachId = new List<string>(); // 缓存任务ID
 
@@ -100,17 +100,24 @@ namespace MIVOVEX.SokCall.SysPri
             Task.Factory.StartNew(() =>
             {
                 bool status = false;
+                bool claimed = false;
                 var priMessage = string.Empty;
 
                 try
                 {
                     #region 任务执行
-                    // An ID that was already printed is skipped; "-1" marks the job as not
-                    // reported back.
-                    if (_taskCachId.Contains(taskid))
+                    // An ID that is printed or being printed is skipped; "-1" marks the job as not
+                    // reported back. Otherwise the ID is taken at once, so a duplicate arriving in
+                    // parallel is skipped too.
+                    lock (_taskCachId)
                     {
-                        priMessage = $"-1";
-                        return;
+                        if (_taskCachId.Contains(taskid))
+                        {
+                            priMessage = $"-1";
+                            return;
+                        }
+                        _taskCachId.Add(taskid);
+                        claimed = true;
                     }
 
                     var pritaskmodel = Services.PriServics.PriTaskDown(taskid);
@@ -133,9 +140,12 @@ namespace MIVOVEX.SokCall.SysPri
                         priMessage = "Success";
 
                         //缓存任务ID
-                        if (!_taskCachId.Contains(taskid))
+                        lock (_taskCachId)
                         {
-                            _taskCachId.Add(taskid);
+                            if (!_taskCachId.Contains(taskid))
+                            {
+                                _taskCachId.Add(taskid);
+                            }
                         }
                     }
 
@@ -151,9 +161,13 @@ namespace MIVOVEX.SokCall.SysPri
                 }
                 finally
                 {
-                    // Above 200 entries the whole cache is dropped, so very old IDs could print
-                    // again.
-                    if (_taskCachId.Count > 200) _taskCachId.Clear();
+                    // A job that did not print gives its ID back, so a repeat can print it. Above
+                    // 200 entries the whole cache is dropped, so very old IDs could print again.
+                    lock (_taskCachId)
+                    {
+                        if (claimed && !status) _taskCachId.Remove(taskid);
+                        if (_taskCachId.Count > 200) _taskCachId.Clear();
+                    }
                     Logger.Info($"【打印结果】_{taskid}:{priMessage}");
                     if (priMessage.Contains("文件不存在"))
                         priMessage = $"打印管理器文件丢失，{priMessage.Replace("文件不存在", "")}";

@@ -18,7 +18,7 @@ namespace MIVOVEX.SokCall.SysPri
         public static extern IntPtr LoadLibrary(string lpLibFileName);
 
 
-        [DllImport("kernel32.dll", EntryPoint = "LoadLibraryEx")]
+        [DllImport("kernel32.dll", EntryPoint = "LoadLibraryEx", SetLastError = true)]
         public static extern IntPtr LoadLibraryEx(string lpFileName, IntPtr hReservedNull, LoadLibraryFlags dwFlags);
 
         //释放资源
@@ -44,7 +44,7 @@ namespace MIVOVEX.SokCall.SysPri
             hLib = LoadLibraryEx(lpLibFileName, IntPtr.Zero, LoadLibraryFlags.LOAD_WITH_ALTERED_SEARCH_PATH);
             if (hLib == IntPtr.Zero)
             {
-                dwError = GetLastError();
+                dwError = (IntPtr)Marshal.GetLastWin32Error();
                 // The exception text contains "加载失败", which the print tasks reword before
                 // reporting.
                 throw new Exception($"{lpLibFileName}加载失败;Error:{dwError.ToInt32()}");
