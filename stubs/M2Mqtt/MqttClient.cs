@@ -106,10 +106,12 @@ namespace uPLibrary.Networking.M2Mqtt
 
         public void Disconnect()
         {
+            // The link is taken before DISCONNECT goes out, so the close is raised here, not by the
+            // receive thread once the broker has closed the socket.
             var stream = _stream;
-            if (stream == null) return;
-            try { Send(0xE0, new byte[0]); } catch (Exception) { }
-            Closed(stream);
+            if (stream == null || Interlocked.CompareExchange(ref _stream, null, stream) != stream) return;
+            try { lock (_writeLock) WritePacket(stream, 0xE0, new byte[0]); } catch (Exception) { }
+            Ended(stream);
         }
 
         private void SendSubscribe(ushort id, string[] topics, byte[] qosLevels)
@@ -177,7 +179,11 @@ namespace uPLibrary.Networking.M2Mqtt
 
         private void Closed(NetworkStream stream)
         {
-            if (Interlocked.CompareExchange(ref _stream, null, stream) != stream) return;
+            if (Interlocked.CompareExchange(ref _stream, null, stream) == stream) Ended(stream);
+        }
+
+        private void Ended(NetworkStream stream)
+        {
             _keepAlive?.Dispose();
             stream.Close();
             ConnectionClosed?.Invoke(this, EventArgs.Empty);
