@@ -108,8 +108,8 @@ namespace uPLibrary.Networking.M2Mqtt
         {
             // The link is taken before DISCONNECT goes out, so the close is raised here, not by the
             // receive thread once the broker has closed the socket.
-            var stream = _stream;
-            if (stream == null || Interlocked.CompareExchange(ref _stream, null, stream) != stream) return;
+            var stream = Interlocked.Exchange(ref _stream, null);
+            if (stream == null) return;
             try { lock (_writeLock) WritePacket(stream, 0xE0, new byte[0]); } catch (Exception) { }
             Ended(stream);
         }
