@@ -13,11 +13,11 @@ namespace MIVOVEX.Entity.RequestParam
         /// <summary>
         /// -1 matches PrintState.All, meaning no status filter.
         /// </summary>
-        public int printstatus { get; set; } = -1;
+        public int printstatus { get; set; } = (int)PrintState.All;
 
         /// <summary>
         /// 单据来源
         /// </summary>
-        public int tasksource { get; set; } = -1;
+        public int tasksource { get; set; } = (int)TaskSourceEnum.All;
     }
 }
