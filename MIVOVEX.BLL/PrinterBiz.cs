@@ -237,7 +237,7 @@ namespace MIVOVEX.BLL
         /// </summary>
         /// <param name="param"></param>
         /// <returns></returns>
-        public ApiResult<bool> ExtendJionPriterList(List<string> param)
+        public ApiResult<bool> RetryExtendPrint(List<string> param)
         {
             var ret = SendApi.HttpRequestFunc<bool>("PriTaskQuy", "RetryExtendPrint", MethodEnum.Post, param);
             return ret;

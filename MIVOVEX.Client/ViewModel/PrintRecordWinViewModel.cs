@@ -450,7 +450,7 @@ namespace MIVOVEX.Client.ViewModel
                 {
                     Task reStartTask = Task.Factory.StartNew(() =>
                         {
-                            ApiResult<bool> result = pBiz.ExtendJionPriterList(lstTaskIds);
+                            ApiResult<bool> result = pBiz.RetryExtendPrint(lstTaskIds);
                             // A null result or a non-200 code is logged and shown.
                             if (result == null || result.Code != 200)
                             {

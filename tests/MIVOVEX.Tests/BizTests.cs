@@ -346,7 +346,7 @@ namespace MIVOVEX.Tests
 
             f.SignIn(ext.AccountInfo.username);
             Assert.Equal(2, pb.ExtendPriTaskList(1, 10, string.Empty, null).Data.DataSize);
-            Assert.True(pb.ExtendJionPriterList(new List<string> { t2 }).Data);
+            Assert.True(pb.RetryExtendPrint(new List<string> { t2 }).Data);
             var again = pb.ExtendPriTaskList(1, 10, p.id, null, (int)PrintState.InPrint).Data.PageData.Single();
             Assert.Equal(t2, again.id);
             Assert.Null(again.message);
