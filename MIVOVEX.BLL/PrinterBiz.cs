@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MIVOVEX.Entity.ResponseParam;
 using MIVOVEX.Common.API;
 using MIVOVEX.Entity.RequestParam;
+using MIVOVEX.Entity.Enum;
 using MIVOVEX.Common;
 
 namespace MIVOVEX.BLL
@@ -257,7 +258,7 @@ namespace MIVOVEX.BLL
         /// <param name="tasksource">任务来源（-1 全部，1 腾讯文档，2 桌面端，3 Android 手机，4 苹果 iPhone）</param>
         /// <returns></returns>
         public ApiResult<PageResponse<PriTaskPageRespParam>> HostPriTaskList(int pageIndex, int pageSize,
-            string upid, string extnickname, int printstatus = -1, int tasksource = -1)
+            string upid, string extnickname, int printstatus = (int)PrintState.All, int tasksource = (int)TaskSourceEnum.All)
         {
             PageRequest<HostPriListParam> reqparam = new PageRequest<HostPriListParam>();
             reqparam.PageIndex = pageIndex;
@@ -286,7 +287,7 @@ namespace MIVOVEX.BLL
         /// <param name="tasksource">任务来源（-1 全部，1 腾讯文档，2 桌面端，3 Android 手机，4 苹果 iPhone）</param>
         /// <returns></returns>
         public ApiResult<PageResponse<PriTaskPageRespParam>> ExtendPriTaskList(int pageIndex, int pageSize,
-            string upid, string extnickname, int printstatus = -1, int tasksource = -1)
+            string upid, string extnickname, int printstatus = (int)PrintState.All, int tasksource = (int)TaskSourceEnum.All)
         {
             PageRequest<ExtendPriListParam> reqparam = new PageRequest<ExtendPriListParam>();
             reqparam.PageIndex = pageIndex;
