@@ -26,8 +26,7 @@ namespace MIVOVEX.BLL
             param.WxBindType = bindtype;
             // 终端唯一号
             param.CSN = (Util.GetCpuCode() + DeviceIDTools.MachineGuid()).ToUpper();
-            var ret = SendApi.HttpRequestRegisterOrLoginFunc<LoginRespParam>(param);
-            return ret;
+            return SendApi.HttpRequestRegisterOrLoginFunc<LoginRespParam>(param);
         }
         #endregion
 
@@ -44,8 +43,7 @@ namespace MIVOVEX.BLL
             LoginParam para = new LoginParam();
             para.WxBindType = bindtype;
             para.CSN = (Util.GetCpuCode() + DeviceIDTools.MachineGuid()).ToUpper();
-            var ret = SendApi.HttpRequestWxAutoLoginFunc<LoginRespParam>(openid, para);
-            return ret;
+            return SendApi.HttpRequestWxAutoLoginFunc<LoginRespParam>(openid, para);
         }
         #endregion
 
@@ -61,8 +59,7 @@ namespace MIVOVEX.BLL
             RegisterOrLoginParam param = new RegisterOrLoginParam();
             param.username = accountNumber;
             param.pwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(password));
-            var ret = SendApi.HttpRequestRegisterOrLoginFunc<LoginRespParam>(param);
-            return ret;
+            return SendApi.HttpRequestRegisterOrLoginFunc<LoginRespParam>(param);
         }
         #endregion
 
@@ -73,8 +70,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> HostRecoveryInit()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "HostRecoveryInit", MethodEnum.Put, null);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "HostRecoveryInit", MethodEnum.Put, null);
         }
         #endregion
 
@@ -85,8 +81,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> ExtendRecoveryInit()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "ExtendRecoveryInit", MethodEnum.Put, null);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "ExtendRecoveryInit", MethodEnum.Put, null);
         }
         #endregion
 
@@ -98,8 +93,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public static ApiResult<CheckUnRespParam> CheckUsernameAndSendVCode(string accountNumber)
         {
-            var temp = SendApi.HttpRequestFunc<CheckUnRespParam>("Account", "CheckUsernameAndSendVCode", MethodEnum.Put, accountNumber);
-            return temp;
+            return SendApi.HttpRequestFunc<CheckUnRespParam>("Account", "CheckUsernameAndSendVCode", MethodEnum.Put, accountNumber);
         }
         #endregion
 
@@ -117,8 +111,7 @@ namespace MIVOVEX.BLL
                 accountid = accountid,
                 newpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(newpwd))
             };
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "ResetAccountPwd", MethodEnum.Put, param);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "ResetAccountPwd", MethodEnum.Put, param);
         }
         #endregion
     }
