@@ -17,8 +17,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> GetUserInfo()
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "GetUserInfo", MethodEnum.Get, null);
-            return ret;
+            return SendApi.HttpRequestFunc<LoginRespParam>("Account", "GetUserInfo", MethodEnum.Get, null);
         }
         #endregion
 
@@ -29,8 +28,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> SetUserRole(bool isHost)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "SetUserRole", MethodEnum.Put, isHost);
-            return ret;
+            return SendApi.HttpRequestFunc<LoginRespParam>("Account", "SetUserRole", MethodEnum.Put, isHost);
         }
         #endregion
 
@@ -47,8 +45,7 @@ namespace MIVOVEX.BLL
             ChangePwdParam para = new ChangePwdParam();
             para.oldpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(oldpwd));
             para.newpwd = CommonTools.EncryptMD5(CommonTools.EncryptMD5(newpwd));
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAccountPwd", MethodEnum.Put, para);
-            return ret;
+            return SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAccountPwd", MethodEnum.Put, para);
         }
 
         #endregion
@@ -62,8 +59,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> WechatChangeTies(string wxcode)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "WechatChangeTies", MethodEnum.Put, wxcode);
-            return ret;
+            return SendApi.HttpRequestFunc<LoginRespParam>("Account", "WechatChangeTies", MethodEnum.Put, wxcode);
         }
 
         #endregion
@@ -77,8 +73,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<LoginRespParam> ChangeAutoAudit(bool isAuto)
         {
-            var ret = SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAutoAudit", MethodEnum.Put, isAuto);
-            return ret;
+            return SendApi.HttpRequestFunc<LoginRespParam>("Account", "ChangeAutoAudit", MethodEnum.Put, isAuto);
         }
 
         #endregion
@@ -96,8 +91,7 @@ namespace MIVOVEX.BLL
             {
                 telno=telno
             };
-            var ret = SendApi.HttpRequestFunc<SaasCustRespParam>("Account", "GetSaasCustInfo", MethodEnum.Get, param);
-            return ret;
+            return SendApi.HttpRequestFunc<SaasCustRespParam>("Account", "GetSaasCustInfo", MethodEnum.Get, param);
         }
 
         #endregion
@@ -110,8 +104,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> RelatedAccountInfo(string saasuserid)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "RelatedAccountInfo", MethodEnum.Put, saasuserid);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "RelatedAccountInfo", MethodEnum.Put, saasuserid);
         }
 
         #endregion
@@ -124,8 +117,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> EditNickNameInfo(string nickname)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "EditNickName", MethodEnum.Put, nickname);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "EditNickName", MethodEnum.Put, nickname);
         }
         #endregion
 
@@ -138,8 +130,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> BindingTelPhone(string telphone)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("Account", "YuBindTel", MethodEnum.Put, telphone);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("Account", "YuBindTel", MethodEnum.Put, telphone);
         }
         #endregion
     }
