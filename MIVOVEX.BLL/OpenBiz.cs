@@ -16,8 +16,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<string> SendValidCode(string telno)
         {
-            var ret = SendApi.HttpRequestFunc<string>("Open", "SendValidCode", MethodEnum.Post, telno, false);
-            return ret;
+            return SendApi.HttpRequestFunc<string>("Open", "SendValidCode", MethodEnum.Post, telno, false);
         }
 
         #endregion
@@ -30,8 +29,7 @@ namespace MIVOVEX.BLL
         {
             Task.Factory.StartNew(() =>
               {
-                  var ret = SendApi.HttpRequestFunc<bool>("Open", "WriteOLog", MethodEnum.Post, moduleName, false);
-                  return ret;
+                  return SendApi.HttpRequestFunc<bool>("Open", "WriteOLog", MethodEnum.Post, moduleName, false);
               });
         }
         #endregion
