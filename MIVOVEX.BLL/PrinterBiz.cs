@@ -21,8 +21,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> InitHostPrinter(HostPrinterParam param)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "InitHostPrinter", MethodEnum.Post, param);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "InitHostPrinter", MethodEnum.Post, param);
         }
         #endregion
 
@@ -33,8 +32,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> GuideComplete()
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "GuideComplete", MethodEnum.Post, null);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "GuideComplete", MethodEnum.Post, null);
         }
         #endregion
 
@@ -51,8 +49,7 @@ namespace MIVOVEX.BLL
             HostQueryParam param = new HostQueryParam();
             param.cpucode = cpucode;
             param.mac = mac;
-            var ret = SendApi.HttpRequestFunc<List<HostPriRespParam>>("TorPrinter", "QueryHostPrinterList", MethodEnum.Get, param);
-            return ret;
+            return SendApi.HttpRequestFunc<List<HostPriRespParam>>("TorPrinter", "QueryHostPrinterList", MethodEnum.Get, param);
         }
 
         #endregion
@@ -66,8 +63,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> QueryHostPrinterInfo(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "QueryHostPrinterInfo", MethodEnum.Get, new { upid = upid });
-            return ret;
+            return SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "QueryHostPrinterInfo", MethodEnum.Get, new { upid = upid });
         }
 
         #endregion
@@ -85,8 +81,7 @@ namespace MIVOVEX.BLL
             SetRemarkParam para = new SetRemarkParam();
             para.id = upid;
             para.remark = remark;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetHostPrinterRemark", MethodEnum.Put, para);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "SetHostPrinterRemark", MethodEnum.Put, para);
         }
 
         #endregion
@@ -100,8 +95,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> HostQuickShared(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostQuickShared", MethodEnum.Put, upid);
-            return ret;
+            return SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostQuickShared", MethodEnum.Put, upid);
         }
 
         #endregion
@@ -114,8 +108,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<HostPriRespParam> HostCancelShared(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostCancelShared", MethodEnum.Put, upid);
-            return ret;
+            return SendApi.HttpRequestFunc<HostPriRespParam>("TorPrinter", "HostCancelShared", MethodEnum.Put, upid);
         }
         #endregion
 
@@ -128,8 +121,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<List<PriExtendRespParam>> QueryPriExtendList(string upid)
         {
-            var ret = SendApi.HttpRequestFunc<List<PriExtendRespParam>>("TorPrinter", "QueryPriExtendList", MethodEnum.Get, new { upid = upid });
-            return ret;
+            return SendApi.HttpRequestFunc<List<PriExtendRespParam>>("TorPrinter", "QueryPriExtendList", MethodEnum.Get, new { upid = upid });
         }
         #endregion
 
@@ -145,8 +137,7 @@ namespace MIVOVEX.BLL
             PriJionAuditParam para = new PriJionAuditParam();
             para.spid = spid;
             para.isPass = isPass;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "AuditJionRequest", MethodEnum.Put, para);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "AuditJionRequest", MethodEnum.Put, para);
         }
 
         #endregion
@@ -159,8 +150,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> DeleteJionRequest(string spid)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "DeleteJionRequest", MethodEnum.Delete, new { spid = spid });
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "DeleteJionRequest", MethodEnum.Delete, new { spid = spid });
         }
         #endregion
 
@@ -171,8 +161,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<List<ExtendPriRespParam>> QueryExtendPriterList()
         {
-            var ret = SendApi.HttpRequestFunc<List<ExtendPriRespParam>>("TorPrinter", "QueryExtendPriterList", MethodEnum.Get, null);
-            return ret;
+            return SendApi.HttpRequestFunc<List<ExtendPriRespParam>>("TorPrinter", "QueryExtendPriterList", MethodEnum.Get, null);
         }
         #endregion
 
@@ -184,8 +173,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<ExtendPriRespParam> QueryExtendPriterInfo(string spid)
         {
-            var ret = SendApi.HttpRequestFunc<ExtendPriRespParam>("TorPrinter", "QueryExtendPriterInfo", MethodEnum.Get, new { spid = spid });
-            return ret;
+            return SendApi.HttpRequestFunc<ExtendPriRespParam>("TorPrinter", "QueryExtendPriterInfo", MethodEnum.Get, new { spid = spid });
         }
         #endregion
 
@@ -201,8 +189,7 @@ namespace MIVOVEX.BLL
             SetRemarkParam para = new SetRemarkParam();
             para.id = spid;
             para.remark = remark;
-            var ret = SendApi.HttpRequestFunc<bool>("TorPrinter", "SetExtendPrinterRemark", MethodEnum.Put, para);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("TorPrinter", "SetExtendPrinterRemark", MethodEnum.Put, para);
         }
         #endregion
 
@@ -214,8 +201,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<SearchHostPriRespParam> SearchYunPrinterInfo(string printercode)
         {
-            var ret = SendApi.HttpRequestFunc<SearchHostPriRespParam>("TorPrinter", "SearchYunPrinterInfo", MethodEnum.Get, new { printercode = printercode });
-            return ret;
+            return SendApi.HttpRequestFunc<SearchHostPriRespParam>("TorPrinter", "SearchYunPrinterInfo", MethodEnum.Get, new { printercode = printercode });
         }
         #endregion
 
@@ -226,8 +212,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<ExtendJionRespParam> ExtendJionPriterList(ExtendJionPriParam param)
         {
-            var ret = SendApi.HttpRequestFunc<ExtendJionRespParam>("TorPrinter", "ExtendJionPriterList", MethodEnum.Post, param);
-            return ret;
+            return SendApi.HttpRequestFunc<ExtendJionRespParam>("TorPrinter", "ExtendJionPriterList", MethodEnum.Post, param);
         }
         #endregion
 
@@ -240,8 +225,7 @@ namespace MIVOVEX.BLL
         /// <returns></returns>
         public ApiResult<bool> RetryExtendPrint(List<string> param)
         {
-            var ret = SendApi.HttpRequestFunc<bool>("PriTaskQuy", "RetryExtendPrint", MethodEnum.Post, param);
-            return ret;
+            return SendApi.HttpRequestFunc<bool>("PriTaskQuy", "RetryExtendPrint", MethodEnum.Post, param);
         }
         #endregion
 
@@ -268,8 +252,7 @@ namespace MIVOVEX.BLL
             reqparam.QueryFilter.extnickname = extnickname;
             reqparam.QueryFilter.printstatus = printstatus;
             reqparam.QueryFilter.tasksource = tasksource;
-            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "HostPriTaskList", MethodEnum.Post, reqparam);
-            return ret;
+            return SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "HostPriTaskList", MethodEnum.Post, reqparam);
         }
 
         #endregion
@@ -296,8 +279,7 @@ namespace MIVOVEX.BLL
             reqparam.QueryFilter.upid = upid;
             reqparam.QueryFilter.printstatus = printstatus;
             reqparam.QueryFilter.tasksource = tasksource;
-            var ret = SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "ExtendPriTaskList", MethodEnum.Post, reqparam);
-            return ret;
+            return SendApi.HttpRequestFunc<PageResponse<PriTaskPageRespParam>>("PriTaskQuy", "ExtendPriTaskList", MethodEnum.Post, reqparam);
         }
 
         #endregion
