@@ -42,7 +42,7 @@ namespace MIVOVEX.SokCall.PriScoket
         /// Set once the server forces this client offline. After that, Reconnection stops before
         /// retrying, and nothing here resets it.
         /// </summary>
-        private bool falg = false;
+        private bool isForcedOffline = false;
 
         #endregion
 
@@ -133,7 +133,7 @@ namespace MIVOVEX.SokCall.PriScoket
                         this._socketSDK._lastreceivingtime = DateTime.Now;
                         // Must be set before the host is told, so a close that follows does not
                         // start another reconnect loop.
-                        this.falg = true;
+                        this.isForcedOffline = true;
                         act.Invoke(SokEnumn.ForcedOffline);
                         break;
                 }
@@ -177,7 +177,7 @@ namespace MIVOVEX.SokCall.PriScoket
             while (true)
             {
 
-                if (falg)
+                if (isForcedOffline)
                 {
                     Logger.Info("【通信服务】通信注册失败,该账号已经在其地方登录了 ");
                     return;
