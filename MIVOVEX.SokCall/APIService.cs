@@ -388,7 +388,7 @@ namespace MIVOVEX.SokCall.Services
         /// </summary>
         public static void DefaltHeaders(this HttpClient client)
         {
-            var roft = BaseServices.GetRandom();
+            var random = BaseServices.GetRandom();
             var time = BaseServices.GetTimeStamp();
             var sig = string.Empty;
             // With a wxopenid the signature covers wxopenid, time and random, and username is
@@ -396,7 +396,7 @@ namespace MIVOVEX.SokCall.Services
             if (!string.IsNullOrWhiteSpace(SSKHander.configModel.tcpConf.wxopenid))
             {
                 //前后台微信认领
-                sig = BaseServices.QuSig(SSKHander.configModel.tcpConf.wxopenid, time, roft);
+                sig = BaseServices.QuSig(SSKHander.configModel.tcpConf.wxopenid, time, random);
                 SSKHander.configModel.tcpConf.username = string.Empty;
             }
             else
@@ -404,7 +404,7 @@ namespace MIVOVEX.SokCall.Services
                 // Otherwise the stored openid is decrypted and MD5-hashed twice before being
                 // signed with username, time and random.
                 string preopenid = DEncrypt.Decrypt(SSKHander.configModel.tcpConf.openid).GetMD5Hash().GetMD5Hash();
-                sig = BaseServices.QuSig(SSKHander.configModel.tcpConf.username, preopenid, time, roft);
+                sig = BaseServices.QuSig(SSKHander.configModel.tcpConf.username, preopenid, time, random);
             }
             if (client.DefaultRequestHeaders.Contains("Random"))
             {
@@ -430,7 +430,7 @@ namespace MIVOVEX.SokCall.Services
                 client.DefaultRequestHeaders.Remove("OpenId");
             }
             client.DefaultRequestHeaders.Add("Time", time);
-            client.DefaultRequestHeaders.Add("Random", roft);
+            client.DefaultRequestHeaders.Add("Random", random);
             client.DefaultRequestHeaders.Add("Sig", sig);
             client.DefaultRequestHeaders.Add("UserName", SSKHander.configModel.tcpConf.username);
             client.DefaultRequestHeaders.Add("OpenId", SSKHander.configModel.tcpConf.wxopenid);
