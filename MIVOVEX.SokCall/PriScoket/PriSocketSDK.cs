@@ -92,8 +92,8 @@ namespace MIVOVEX.SokCall.PriScoket
                 Volatile.Write(ref canWwait, false);
             });
 
-            var result1 = client.ConnectAsync(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_host), _port)).Result;
-            if (!result1) return $"tcp error:远程服务器连接失败";
+            var connected = client.ConnectAsync(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_host), _port)).Result;
+            if (!connected) return $"tcp error:远程服务器连接失败";
             SendMsg(client, content);
             var endtime = DateTime.Now.AddSeconds(10);
             // Busy-waits until the receive callback clears the flag, or until 10 seconds have
