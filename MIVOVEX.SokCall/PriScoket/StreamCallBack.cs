@@ -63,7 +63,7 @@ namespace MIVOVEX.SokCall.PriScoket
         private void CallBackAsyncEvet(IAsyncResult ar)
         {
             // State is the (buffer, source) tuple passed to BeginRead.
-            var res = ((byte[] bufferRecv, System.Threading.CancellationTokenSource CancellationToken))ar.AsyncState;
+            var res = ((byte[] bufferRecv, System.Threading.CancellationTokenSource cts))ar.AsyncState;
 
             int bytesread;
             try
@@ -86,7 +86,7 @@ namespace MIVOVEX.SokCall.PriScoket
                 {
                     datastr = str_data,
                     buffer = res.bufferRecv,
-                    CancellationToken = res.CancellationToken.Token
+                    CancellationToken = res.cts.Token
                 });
             }
             else
