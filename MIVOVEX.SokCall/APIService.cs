@@ -263,8 +263,7 @@ namespace MIVOVEX.SokCall.Services
                     throw new Exception(resul.Msg);
                 }
                 // Data is re-serialized with ToString and then parsed into PriTasKResp.
-                PriTasKResp obj = JsonConvert.DeserializeObject<PriTasKResp>(resul.Data.ToString());
-                return obj;
+                return JsonConvert.DeserializeObject<PriTasKResp>(resul.Data.ToString());
 
             }
             catch (Exception es)
@@ -305,8 +304,7 @@ namespace MIVOVEX.SokCall.Services
                     taskid = taskid
                 };
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
-                string pbody = JsonConvert.SerializeObject(model);
-                HttpContent content = new StringContent(pbody);
+                HttpContent content = new StringContent(JsonConvert.SerializeObject(model));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 var respon = _Client.PostAsync($"PriTaskQuy/YuTaskCallBack", content).Result;
                 var respBody = respon.Content.ReadAsStringAsync().Result;

@@ -55,8 +55,7 @@ namespace MIVOVEX.SokCall.SysPri
         {
             // A missing export gives a zero pointer, and GetDelegateForFunctionPointer then
             // throws.
-            var prtext = GetProcAddress(hLib, methodName);
-            return Marshal.GetDelegateForFunctionPointer(prtext, t);
+            return Marshal.GetDelegateForFunctionPointer(GetProcAddress(hLib, methodName), t);
         }
 
         /// <summary>
