@@ -86,7 +86,7 @@ namespace MIVOVEX.SokCall.Mqtt
                 {
                     if (AppSetting.TaskWriteLog)
                     {
-                        Logger.Info(ex.Message.ToString(), ex);
+                        Logger.Info(ex.Message, ex);
                     }
 
                 Logger.Info($"【消息服务】连接远程计算机失败");

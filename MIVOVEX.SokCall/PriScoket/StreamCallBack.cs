@@ -80,7 +80,7 @@ namespace MIVOVEX.SokCall.PriScoket
             {
                 // Decodes only the bytes actually read; a UTF-8 character split between two reads
                 // decodes wrongly.
-                var str_data = Encoding.UTF8.GetString(res.bufferRecv, 0, int.Parse(bytesread.ToString()));//数据接收的时候是byte 转换成其他的格式进行传输的   所以读取数据也应该是相应的格式
+                var str_data = Encoding.UTF8.GetString(res.bufferRecv, 0, bytesread);//数据接收的时候是byte 转换成其他的格式进行传输的   所以读取数据也应该是相应的格式
                 //判断传递的真实数据
                 act(new StreamTask()
                 {

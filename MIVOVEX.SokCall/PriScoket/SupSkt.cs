@@ -63,7 +63,7 @@ namespace MIVOVEX.SokCall.PriScoket
 
                         this._socketSDK._lastreceivingtime = DateTime.Now;
                         //注册打印机消息
-                        int.TryParse(msg.msg.Split('_')[1].ToString(), out Heartime);
+                        int.TryParse(msg.msg.Split('_')[1], out Heartime);
                         act(SokEnumn.OnlineReminder);
                         Logger.Info("【通信服务】客户端注册:" + msg.msg);
                         // The handler is attached on every Register message. The close callback

@@ -68,7 +68,7 @@ namespace MIVOVEX.SokCall.SysPri
                 {
                     // On failure the exception text becomes the message reported back with status
                     // false.
-                    priMessage = es.Message.ToString().Trim();
+                    priMessage = es.Message.Trim();
 
                 }
                 finally
@@ -157,7 +157,7 @@ namespace MIVOVEX.SokCall.SysPri
                 }
                 catch (Exception es)
                 {
-                    priMessage = es.Message.ToString().Trim();
+                    priMessage = es.Message.Trim();
                 }
                 finally
                 {
