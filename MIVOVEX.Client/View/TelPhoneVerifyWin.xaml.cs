@@ -17,7 +17,7 @@ namespace MIVOVEX.Client.View
             model = new TelPhoneVerifyWinViewModel(this);
             this.DataContext = model;
         }
-        private void CorrelateNewAccountWin_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void TelPhoneVerifyWin_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             DragMoveWindow();
         }
