@@ -92,7 +92,7 @@ namespace MIVOVEX.Client.ViewModel
                 // code and state come from the redirect query string; an empty code means the user
                 // refused authorization.
                 code = queryStringValue["code"];
-                var param1 = queryStringValue["state"];
+                var state = queryStringValue["state"];
                 if (string.IsNullOrWhiteSpace(code))  //用户禁止授权
                 {
                     TipWinHelper.ConfirmWin("提示", "用户禁止授权，请重新扫描二维码重试！", true);
