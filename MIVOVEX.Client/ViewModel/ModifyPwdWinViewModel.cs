@@ -85,12 +85,12 @@ namespace MIVOVEX.Client.ViewModel {
                 return;
             }
             var t = System.Threading.Tasks.Task<Object>.Factory.StartNew(() => {
-                String pewd = INIHelper.ReadSysSetIni("UserPwd", String.Empty);
+                String pwd = INIHelper.ReadSysSetIni("UserPwd", String.Empty);
                 // An empty stored password is sent as-is without decryption.
-                if (!String.IsNullOrWhiteSpace(pewd)) {
-                    pewd = DESEncrypt.Decrypt(pewd);
+                if (!String.IsNullOrWhiteSpace(pwd)) {
+                    pwd = DESEncrypt.Decrypt(pwd);
                 }
-                return MainBiz.ChangeAccountPwd(pewd, NewPassword);
+                return MainBiz.ChangeAccountPwd(pwd, NewPassword);
             });
             // A null or differently typed result falls through to the generic error message.
             ApiResult<LoginRespParam> apiResult = t.Result as ApiResult<LoginRespParam>;
