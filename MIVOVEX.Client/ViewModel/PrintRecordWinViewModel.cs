@@ -438,13 +438,13 @@ namespace MIVOVEX.Client.ViewModel
                 bool sent = true;
                 if (isHost)
                 {
-                    Task task1 = Task.Factory.StartNew(() =>
+                    Task sendTask = Task.Factory.StartNew(() =>
                     {
                         SSKHander.HostSendPrinting(lstTaskIds, (result) => { });
                     });
                     // Waits until the send call returns before going on to the pause and the
                     // confirmation.
-                    Task.WaitAll(new[] { task1 });
+                    Task.WaitAll(new[] { sendTask });
                 }
                 else
                 {
