@@ -218,11 +218,11 @@ namespace MIVOVEX.Client.ViewModel
 
         private void AuditExtPrinter(string id, bool isPass)
         {
-            Task<ApiResult<bool>> result = Task<ApiResult<bool>>.Factory.StartNew(() =>
+            Task<ApiResult<bool>> task = Task<ApiResult<bool>>.Factory.StartNew(() =>
             {
                 return pBiz.AuditJionRequest(id, isPass);
             });
-            ApiResult<bool> auditResult = result.Result;
+            ApiResult<bool> auditResult = task.Result;
             // Success here depends only on the 200 code, and the boolean Data is not read. The
             // list is reloaded only on success.
             if (auditResult.Code != 200)
@@ -236,17 +236,17 @@ namespace MIVOVEX.Client.ViewModel
 
         private void DeleteExtPrinter(string id)
         {
-            Task<ApiResult<bool>> result = Task<ApiResult<bool>>.Factory.StartNew(() =>
+            Task<ApiResult<bool>> task = Task<ApiResult<bool>>.Factory.StartNew(() =>
             {
                 return pBiz.DeleteJionRequest(id);
             });
-            ApiResult<bool> auditResult = result.Result;
+            ApiResult<bool> deleteResult = task.Result;
             // Also counts as a failure when the server answers 200 with Data false. Msg is shown
             // in both cases.
-            if (auditResult.Code != 200|| !auditResult.Data)
+            if (deleteResult.Code != 200|| !deleteResult.Data)
             {
-                Logger.Error("删除分机出错。" + auditResult.Msg);
-                TipWinHelper.ConfirmWin("提示", auditResult.Msg);
+                Logger.Error("删除分机出错。" + deleteResult.Msg);
+                TipWinHelper.ConfirmWin("提示", deleteResult.Msg);
                 return;
             }
           
