@@ -138,7 +138,7 @@ namespace MIVOVEX.Client.ViewModel
                 Util.SetTextFocus("txtName", mainWin);
                 return;
             }
-            Task<ApiResult<bool>> hostPriTask = Task<ApiResult < bool >>.Factory.StartNew(() =>
+            Task<ApiResult<bool>> remarkTask = Task<ApiResult < bool >>.Factory.StartNew(() =>
             {
                 ApiResult<bool> result = null;
                 // The same upid-first rule as in loading decides which printer gets the note.
@@ -151,7 +151,7 @@ namespace MIVOVEX.Client.ViewModel
                 }
                 return result;
             });
-            var priResult = hostPriTask.Result;
+            var priResult = remarkTask.Result;
             // A 200 code with Data false also counts as failure; the window stays open so the user
             // can retry.
             if (priResult.Code != 200 || !priResult.Data)
