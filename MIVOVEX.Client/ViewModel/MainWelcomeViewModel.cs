@@ -40,18 +40,15 @@ namespace MIVOVEX.Client.ViewModel
                     case UserRole.Host://主机.
                         // The message goes out before the modal init window opens, so the main
                         // window has already switched to the printer page behind the dialog.
-                        MessageEntity mhpent = new MessageEntity() { messageType = MessageType.HostView };//通知主机初始化打印机之后主界面显示首页
-                        MessageManager.SendMessage(mhpent, ConstField.Main);
+                        MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.HostView }, ConstField.Main);//通知主机初始化打印机之后主界面显示首页
                         var win = new MainInitWin();
                         win.ShowDialog();
                         break;
                     case UserRole.Extend://分机.
-                        MessageEntity mbpent = new MessageEntity() { messageType = MessageType.ExtView };//通知分机初始化打印机之后主界面显示首页
-                        MessageManager.SendMessage(mbpent, ConstField.Main);
+                        MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.ExtView }, ConstField.Main);//通知分机初始化打印机之后主界面显示首页
                         break;
                     case UserRole.Init://无效.
-                        MessageEntity minv = new MessageEntity() { messageType = MessageType.ShowInvalidPage };//通知无效用户
-                        MessageManager.SendMessage(minv, ConstField.Main);
+                        MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.ShowInvalidPage }, ConstField.Main);//通知无效用户
                         break;
                     // Any other role leaves the main window unchanged.
                     default:

@@ -147,8 +147,7 @@ namespace MIVOVEX.Client.ViewModel
                     {
                         bt = BindType.Bind;
                     }
-                    var result = this.loginBiz.WeChatLogin(code, bt);
-                    return result;
+                    return this.loginBiz.WeChatLogin(code, bt);
                 });
                 // The task result is read as ApiResult<LoginRespParam>, and .Result waits for the
                 // call to finish.
@@ -225,8 +224,7 @@ namespace MIVOVEX.Client.ViewModel
         /// </summary>
         private void ChangeAccountLogin()
         {
-            MessageEntity mpent = new MessageEntity() { messageType = MessageType.AccountLogin };//切换账户
-            MessageManager.SendMessage(mpent);
+            MessageManager.SendMessage(new MessageEntity() { messageType = MessageType.AccountLogin });//切换账户
         }
         /// <summary>
         /// 授权检查
