@@ -312,13 +312,13 @@ namespace MIVOVEX.Client.ViewModel
             TaskSourceChangeCommand = new RelayCommand(() =>
             {
                 // Changing a filter restarts at page 1 and keeps the current user-name search.
-                PageIndex = 1;
+                PageIndex = PAGE_INDEX;
                 PageSize = PAGE_SIZE;
                 LoadPrintRecord(SearchUserName);
             });
             PrintStateChangeCommand = new RelayCommand(() =>
             {
-                PageIndex = 1;
+                PageIndex = PAGE_INDEX;
                 PageSize = PAGE_SIZE;
                 LoadPrintRecord(SearchUserName);
             });
@@ -329,7 +329,7 @@ namespace MIVOVEX.Client.ViewModel
             PrePageCommand = new RelayCommand(() =>
             {
                 // The previous page never goes below 1, since pages are 1-based.
-                PageIndex = PageIndex - 1 > 0 ? PageIndex - 1 : 1;
+                PageIndex = PageIndex - 1 > 0 ? PageIndex - 1 : PAGE_INDEX;
                 PageSize = PAGE_SIZE;
                 LoadPrintRecord(SearchUserName);
             });
@@ -340,7 +340,7 @@ namespace MIVOVEX.Client.ViewModel
                 PageIndex = PageIndex + 1 > TotalPages ? TotalPages : PageIndex + 1;
                 if (PageIndex == 0)
                 {
-                    PageIndex = 1;
+                    PageIndex = PAGE_INDEX;
                 }
                 PageSize = PAGE_SIZE;
                 LoadPrintRecord(SearchUserName);
@@ -508,7 +508,7 @@ namespace MIVOVEX.Client.ViewModel
         /// </summary>
         private void SearchRecordByUserName()
         {
-            PageIndex = 1;
+            PageIndex = PAGE_INDEX;
             PageSize = PAGE_SIZE;
             LoadPrintRecord(SearchUserName);
         }
