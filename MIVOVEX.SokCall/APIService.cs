@@ -121,7 +121,7 @@ namespace MIVOVEX.SokCall.Services
 
     /// <summary>
     /// Shared HTTP plumbing: one client for the process plus the signing helpers used by
-    /// DefaltHeaders.
+    /// DefaultHeaders.
     /// </summary>
     internal abstract class BaseServices
     {
@@ -153,7 +153,7 @@ namespace MIVOVEX.SokCall.Services
                         client.BaseAddress = new Uri(SSKHander.configModel.tcpConf.hosturl);
                         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     }
-                    client.DefaltHeaders();//构造http头
+                    client.DefaultHeaders();//构造http头
                 }
                 catch (Exception)
                 {
@@ -384,7 +384,7 @@ namespace MIVOVEX.SokCall.Services
         /// Replaces the signing headers on the shared client; Add throws on duplicates, which is
         /// why each header is removed first.
         /// </summary>
-        public static void DefaltHeaders(this HttpClient client)
+        public static void DefaultHeaders(this HttpClient client)
         {
             var random = BaseServices.GetRandom();
             var time = BaseServices.GetTimeStamp();

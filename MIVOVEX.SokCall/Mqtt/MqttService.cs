@@ -25,7 +25,7 @@ namespace MIVOVEX.SokCall.Mqtt
         /// Set by Disconnect so the close that follows does not reconnect; DefaultConnection clears
         /// it again, so a link connected later reconnects when it drops.
         /// </summary>
-        private static bool IsCloseMqq = false;
+        private static bool IsCloseMqtt = false;
         private Action<SokEnumn> _actInvoke;
 
         //重连试次数
@@ -103,7 +103,7 @@ namespace MIVOVEX.SokCall.Mqtt
             Invalid(_mqttOb);
             this._mqttOb = _mqttOb;
             this._actInvoke = actInvoke;
-            IsCloseMqq = false;
+            IsCloseMqtt = false;
 
             while (true)
             {
@@ -201,7 +201,7 @@ namespace MIVOVEX.SokCall.Mqtt
         public void Disconnect()
         {
             // Set before disconnecting, so the close event that follows does not reconnect.
-            IsCloseMqq = true;
+            IsCloseMqtt = true;
             if (client != null && client.IsConnected == true)
             {
                 client.Disconnect();
@@ -218,13 +218,13 @@ namespace MIVOVEX.SokCall.Mqtt
         /// <param name="e"></param>
         private void client_MqttMsgSubscribed(object sender, MqttMsgSubscribedEventArgs e)
         {
-            var topici = string.Empty;
+            var topics = string.Empty;
             if (AppSetting.TaskWriteLog)
             {
-                topici = string.Join(",", _mqttOb.Topic.ToArray());
+                topics = string.Join(",", _mqttOb.Topic.ToArray());
             }
 
-            Logger.Info($"【消息服务】完成消息订阅." + topici);
+            Logger.Info($"【消息服务】完成消息订阅." + topics);
             //链接ping内网是否可以
             Task.Factory.StartNew(() => {
                 // On network loss, disconnects only while the retry counter is 0. Disconnect
@@ -304,7 +304,7 @@ namespace MIVOVEX.SokCall.Mqtt
         private void client_ConnectionClosed(object sender, EventArgs e)
         {
             Logger.Info("【消息服务】远程计算机已经关闭连接");
-            if (!IsCloseMqq)
+            if (!IsCloseMqtt)
             {
                 Logger.Info($"【消息服务】开始重新连接消息服务");
                 // Reconnects on the library's event thread, which blocks that thread for up to the

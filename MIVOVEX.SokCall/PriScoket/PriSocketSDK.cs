@@ -85,11 +85,11 @@ namespace MIVOVEX.SokCall.PriScoket
             // A separate short-lived client is used, so the reply is read here and never reaches
             // the shared notification callback.
             var client = new EasyClient();
-            var canWwait = true;
+            var canWait = true;
             string data = string.Empty;
             client.Initialize(new ReceiveFilter(), request => {
                 data = request.Key;
-                Volatile.Write(ref canWwait, false);
+                Volatile.Write(ref canWait, false);
             });
 
             var connected = client.ConnectAsync(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_host), _port)).Result;
@@ -98,7 +98,7 @@ namespace MIVOVEX.SokCall.PriScoket
             var endtime = DateTime.Now.AddSeconds(10);
             // Busy-waits until the receive callback clears the flag, or until 10 seconds have
             // passed. On timeout the client is closed before returning.
-            while (Volatile.Read(ref canWwait))
+            while (Volatile.Read(ref canWait))
             {
                 if (DateTime.Now > endtime)
                 {

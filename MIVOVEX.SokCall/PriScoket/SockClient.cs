@@ -47,7 +47,7 @@ namespace MIVOVEX.SokCall.PriScoket
                     //开启接收循环
 
                     callbackStream = new StreamCallBack(_stream, acttask);
-                    callbackStream.StartCallBackAsyncEvet();
+                    callbackStream.StartCallBackAsyncEvent();
 
                     //发送认证
                     var buf = Encoding.UTF8.GetBytes($"{MIVOVEX.SokCall.PriScoket.MsgCommand.Regester}*{SSKHander.configModel.RoleType}|{ SSKHander.configModel.tcpConf.userid}");

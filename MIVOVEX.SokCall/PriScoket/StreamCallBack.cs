@@ -19,7 +19,7 @@ namespace MIVOVEX.SokCall.PriScoket
             _stream = stream;
             act = actt;
         }
-        public void StartCallBackAsyncEvet()
+        public void StartCallBackAsyncEvent()
         {
             // One buffer is reused by every read, so a slow consumer can see its data overwritten
             // by the next read.
@@ -42,7 +42,7 @@ namespace MIVOVEX.SokCall.PriScoket
                             // The next read starts only once this one has finished, so reads never
                             // overlap in the shared buffer.
                             var ar = _stream.BeginRead(ptask.buffer, 0, ptask.buffer.Length,
-                                            new AsyncCallback(CallBackAsyncEvet), (ptask.buffer, ptask.cts));
+                                            new AsyncCallback(CallBackAsyncEvent), (ptask.buffer, ptask.cts));
                             ar.AsyncWaitHandle.WaitOne();
                         }
                         else
@@ -60,7 +60,7 @@ namespace MIVOVEX.SokCall.PriScoket
 
 
 
-        private void CallBackAsyncEvet(IAsyncResult ar)
+        private void CallBackAsyncEvent(IAsyncResult ar)
         {
             // State is the (buffer, source) tuple passed to BeginRead.
             var res = ((byte[] bufferRecv, System.Threading.CancellationTokenSource cts))ar.AsyncState;

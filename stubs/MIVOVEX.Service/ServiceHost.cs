@@ -3,7 +3,7 @@
  * One console program (net48, runs under Mono) that serves, on in-memory data:
  *  - the HTTP API the BLL (through Common's SendApi) and SokCall (PriServics) call:
  *    {HostUrl}{ApiVersion}/{controller}/{action}, replies {Code, Msg, Data}; signed calls are checked
- *    (Sig/Time/Random with UserName or OpenId, as SendApi.GetHeader and SokCall's DefaltHeaders build them);
+ *    (Sig/Time/Random with UserName or OpenId, as SendApi.GetHeader and SokCall's DefaultHeaders build them);
  *  - the TCP push link SokCall's SupSkt registers on (PushServer.cs) and MQTT publishing through mosquitto;
  *  - the upgrade ({RemoteUrl}version.xml and package.zip, from the folder of new program files, setting UpgradeDir), the WeChat sign-in stand-in page (/wx/qrconnect, /wx/callback)
  *    and plain pages for the renew/buy links (/Customer/*);

@@ -12,7 +12,7 @@ namespace MIVOVEX.SokCall.PriScoket.SokBase
     {
         static SockClient _SockClient;
 
-        public static void SockcertOpent(Action<SokEnumn> act)
+        public static void SocketOpen(Action<SokEnumn> act)
         {
             // Without a socket host nothing starts.
             if (string.IsNullOrWhiteSpace(SSKHander.configModel.tcpConf.sckhost)) return;
@@ -98,7 +98,7 @@ namespace MIVOVEX.SokCall.PriScoket.SokBase
         /// </summary>
         public static void SocketClient(Action<SokEnumn> act)
         {
-            SockcertOpent(act);
+            SocketOpen(act);
         }
     }
 }
