@@ -20,7 +20,7 @@ using Xunit;
 namespace MIVOVEX.Tests
 {
     /// <summary>
-    /// 后台打印服务（J11）：像 SocketHelper 那样启动 SSKHander，对服务替身与 mosquitto 跑通
+    /// 后台打印服务：像 SocketHelper 那样启动 SSKHander，对服务替身与 mosquitto 跑通
     /// 推送（TCP / MQTT）→ 下载任务 → 经打印管理器替身打印（gjppri/spool 里的作业文件）→ 回报结果。
     /// SokCall 的状态是进程级的（连接配置、TCP 与 MQTT 连接、已加载的打印管理器、已打印缓存），
     /// 所以像客户端一样每个进程只启动一次会话（一个主机用户，TCP 与 MQTT 两条链路）。
@@ -89,7 +89,7 @@ namespace MIVOVEX.Tests
         private static string[] Jobs(string data) =>
             Directory.Exists(Spool) ? Directory.GetFiles(Spool, "*.job").Where(p => File.ReadAllText(p).Contains(data)).ToArray() : new string[0];
 
-        /// <summary>主机打印记录（J9 的接口）里此任务回报后的样子</summary>
+        /// <summary>主机打印记录里此任务回报后的样子</summary>
         private PriTaskPageRespParam Reported(string taskId)
         {
             f.SignIn(session.User);
